@@ -1,0 +1,56 @@
+using TelsaDex.Model;
+using TelsaDex.Model.FSM;
+using System.Drawing;
+namespace TelsaDex.ViewModelImpl.Controler.Main
+{
+    internal class StateProfilePointMovingDragging : StatePointMoving
+    {
+        public StateProfilePointMovingDragging(
+            int id,
+            string name,
+            IContext context,
+            TelsaDex.ViewModel.ICephImageDisplayAttribute displayAttribute,
+            IMainControllerEventProvider eventProvider,
+            IRestorableCommandManager restorableCommandManager)
+            : base(id, name, context, displayAttribute, eventProvider, restorableCommandManager)
+        {
+        }
+
+        protected override void OnExecuteOnTransition(CephFSMEventBase transitionEvent)
+        {
+            base.OnExecuteOnTransition(transitionEvent);
+            if (transitionEvent.Id == (int)CephEvents.MouseMove)
+            {
+                ViewModel.CephMouseEventArgs eventArgs = transitionEvent.Arguments[0] as ViewModel.CephMouseEventArgs;
+                Point canvasPoint = CephImageFactory.GetFactoryInstance(this.DisplayAttribute, Context.CurProject).CanvasToReal(eventArgs.Location);
+                // The outline point follows the mouse on every move; the undo command is recorded
+                // in the selected state.
+                this.Context.MoveAssistPoint(this.DisplayAttribute.CurSelectedProfilePoint.Id, canvasPoint);
+            }
+        }
+
+        protected override void OnDo(CephFSMEventBase transitionEvent)
+        {
+            base.OnDo(transitionEvent);
+            if (transitionEvent.Id == (int)CephEvents.MouseMove)
+            {
+                var factory = CephImageFactory.GetFactoryInstance(this.DisplayAttribute, Context.CurProject);
+                factory.RedrawImage();
+                this.EventProvider.TriggerCephImageChanged();
+            }
+        }
+
+        protected override void OnEntry(CephFSMEventBase transitionEvent)
+        {
+            base.OnEntry(transitionEvent);
+            // Holds the cursor in the canvas during the drag; OnExit releases it.
+            this.EventProvider.TriggerClipCursorInCanvas();
+        }
+
+        protected override void OnExit(CephFSMEventBase transitionEvent)
+        {
+            base.OnExit(transitionEvent);
+            this.EventProvider.TriggerReleaseClipCursor();
+        }
+    }
+}
