@@ -218,30 +218,30 @@ namespace TelsaDex.BLL
         {
             // Maps the server licence status to the UI state. A new, unsaved project is treated
             // differently when the quota is used up or the term is over. When exhausted, a new
-            // project gives UseNotAvailFree and an opened one gives UseNotAvailAuthValid. When
-            // overdue, a new project is still usable (UseAvailFree) and an opened one is not.
+            // project gives TrialExpiredButProjectOperating and an opened one gives AuthExpired. When
+            // overdue, a new project is still usable (AuthExpiredButProjectOperating) and an opened one is not.
             // isNewProject is set by CreateProjectWithImage and cleared by OpenProject.
             get
             {
                 switch (authResult.Status)
                 {
-                    case AuthorizationStatus.UserAvailable:
-                    case AuthorizationStatus.AUTHORIZED:
-                        return AppState.UseAvailAuthValid;
-                    case AuthorizationStatus.IS_EXHAUST:
+                    case AuthorizationStatus.Trial:
+                    case AuthorizationStatus.AuthValidation:
+                        return AppState.Normal;
+                    case AuthorizationStatus.TrialExpired:
                         if (isNewProject)
-                            return AppState.UseNotAvailFree;
+                            return AppState.TrialExpiredButProjectOperating;
                         else
-                            return AppState.UseNotAvailAuthValid;
-                    case AuthorizationStatus.UNAUTHORIZED:
-                        return AppState.NotAvail;
+                            return AppState.AuthExpired;
+                    case AuthorizationStatus.Unregistered:
+                        return AppState.TrialExpired;
                     default:
-                        return AppState.NotAvail;
-                    case AuthorizationStatus.IS_OVERDUE:
+                        return AppState.TrialExpired;
+                    case AuthorizationStatus.AuthExpired:
                         if (isNewProject)
-                            return AppState.UseAvailFree;
+                            return AppState.AuthExpiredButProjectOperating;
                         else
-                            return AppState.NotAvail;
+                            return AppState.TrialExpired;
                 }
             }
         }
@@ -342,7 +342,7 @@ namespace TelsaDex.BLL
                 else
                 {
                     cri.Delta = null;
-                    cri.ResultRange = ResultRange.OutOfRange;
+                    cri.ResultRange = ResultRange.Normal;
                 }
                 list.Add(cri);
             }
@@ -733,7 +733,7 @@ namespace TelsaDex.BLL
             IPatient curPatient = TelsaDexApp.GetMainContainer().Resolve<IPatient>();
             curPatient.Id = Guid.NewGuid().To32DigitsString();
             curPatient.Sex = Sex.Male;
-            curPatient.TelType = TelphoneType.Mobile;
+            curPatient.TelType = TelphoneType.Self;
             if (EditPatientinfo(curPatient))
             {
                 curPatient.Name = curPatient.Name.Trim();
@@ -829,7 +829,7 @@ namespace TelsaDex.BLL
                 }
                 else if (!isRegistered.Value)
                 {
-                    bool? regStatus = Validator.Instance.Register(this.authResult.MachineId);
+                    DateTime? regStatus = Validator.Instance.Register(this.authResult.MachineId);
                     if (!regStatus.HasValue)
                     {
                         hasException = true;
@@ -901,7 +901,7 @@ namespace TelsaDex.BLL
             authResult.MachineId = TelsaDexApp.MachineId;
             authResult.PromptMessage = string.Empty;
             authResult.UsageMessage = string.Empty;
-            authResult.Status = AuthorizationStatus.UNAUTHORIZED;
+            authResult.Status = AuthorizationStatus.Unregistered;
             authResult.TotalCount = 0;
             authResult.UsageCount = 0;
         }
@@ -1136,7 +1136,7 @@ namespace TelsaDex.BLL
         public void MakeProfiles(bool isProflieFlip)
         {
             List<IProfile> devProfiles = null;
-            if (ProfilesFactory.MakeProfiles(CurProject, out devProfiles, isProflieFlip))
+            if (ProfilesFactory.MakeProfiles(CurProject, ref devProfiles, isProflieFlip))
             {
                 foreach (var item in devProfiles)
                 {
@@ -1790,9 +1790,9 @@ namespace TelsaDex.BLL
         /// <summary>
         /// Returns the rounded difference between actual and expected, and where the actual value
         /// falls against the norm band of expected X ± U. For example, expected 82 with U 3.5 gives
-        /// the band 78.5 to 85.5. An actual of 77.0 gives a delta of -5.0 and Below. An actual of
-        /// 80.0 gives a delta of -2.0 and keeps the initial ResultRange.OutOfRange value, because
-        /// only Below and Above are assigned.
+        /// the band 78.5 to 85.5. An actual of 77.0 gives a delta of -5.0 and Less. An actual of
+        /// 80.0 gives a delta of -2.0 and keeps the initial ResultRange.Normal value, because
+        /// only Less and More are assigned.
         /// </summary>
         private Tuple<IQuantity, ResultRange> CalcResultDelta(IQuantity expectedValue, IQuantity actualValue)
         {
@@ -1800,25 +1800,25 @@ namespace TelsaDex.BLL
             // The delta is rounded to one decimal place. The band check below still uses the
             // unrounded actual value.
             delta.Value.X = Math.Round(delta.Value.X, 1);
-            ResultRange range = ResultRange.OutOfRange;
+            ResultRange range = ResultRange.Normal;
             double upper = expectedValue.Value.X + expectedValue.Value.U;
             double lower = expectedValue.Value.X - expectedValue.Value.U;
             // Both bounds are inclusive on the inside, so a value equal to lower or upper is
-            // neither Below nor Above.
+            // neither Less nor More.
             if (actualValue.Value.X < lower)
             {
-                range = ResultRange.Below;
+                range = ResultRange.Less;
             }
             else if (actualValue.Value.X > upper)
             {
-                range = ResultRange.Above;
+                range = ResultRange.More;
             }
             return new Tuple<IQuantity, ResultRange>(delta, range);
         }
 
         private bool AuthValidation()
         {
-            return (this.authResult.Status == AuthorizationStatus.UserAvailable) || (this.authResult.Status == AuthorizationStatus.AUTHORIZED);
+            return (this.authResult.Status == AuthorizationStatus.Trial) || (this.authResult.Status == AuthorizationStatus.AuthValidation);
         }
 
         /// <summary>
@@ -2039,7 +2039,7 @@ namespace TelsaDex.BLL
             if (purchaseView.ShowDialog(MainView) == CephDialogResult.OK)
             {
                 TradeTypeInfo selectedTradeType = tradeTypeInfos.Single(r => r.Selected);
-                PayPlatform platform = (purchaseView.AliPay ? PayPlatform.Ali : PayPlatform.Wechat);
+                PayPlatform platform = (purchaseView.AliPay ? PayPlatform.AliPay : PayPlatform.WxPay);
                 int tradeRslt = TradePay(selectedTradeType, platform);
                 // TradePay returns 0 for an error, 1 when the pay dialog was confirmed, and 2 when
                 // it was cancelled. After a confirmed payment the licence is polled again every 5
@@ -2193,10 +2193,10 @@ namespace TelsaDex.BLL
         /// <returns>true=需要，false=不需要</returns>
         private static bool NeedRestartApp(AuthorizationResult oldResult, AuthorizationResult newResult)
         {
-            if (oldResult.Status == AuthorizationStatus.IS_OVERDUE ||
-                    oldResult.Status == AuthorizationStatus.IS_EXHAUST)
+            if (oldResult.Status == AuthorizationStatus.AuthExpired ||
+                    oldResult.Status == AuthorizationStatus.TrialExpired)
             {
-                if (newResult.Status == AuthorizationStatus.AUTHORIZED)
+                if (newResult.Status == AuthorizationStatus.AuthValidation)
                 {
                     return true;
                 }

@@ -431,7 +431,7 @@ namespace TelsaDex.BLL.RelationshipAlgorithm {
                     IQuantity qv;
                     // SUB relationships are treated as lengths and divided by the image scale. All
                     // other operations are reported as angles in degrees without conversion.
-                    if (r.Operation == CephArithmetic.SUB) {
+                    if (r.Operation == CephArithmetic.Distance) {
                         if (project.Mapper != null) {
                             var uv = QuantityFactory.NewQuantityWithUnitPoint(Guid.NewGuid().To32DigitsString());
                             uv.Value.X = v;

@@ -6,7 +6,7 @@ namespace TelsaDex.DAL_SQLite
     public class ExpectedValue
     {
         public string Id { get; set; }
-        public DentitionStage DentitionStage { get; set; }
+        public TelsaDex.Model.DentitionStage DentitionStage { get; set; }
         public string RelationId { get; set; }
     
         public virtual Quantity Quantity { get; set; }

@@ -31,6 +31,15 @@ namespace TelsaDex.DAL_SQLite
         }
 
 
+        System.Drawing.PointF IPhysical2DPoint.Value
+        {
+            get
+            {
+                IPhysical2DPoint point = this;
+                return new System.Drawing.PointF((float)point.X.Value.X, (float)point.Y.Value.X);
+            }
+        }
+
         /// <summary>
         /// Keeps X ordered before Y by swapping the two Ids when the X Id sorts after the Y Id, for
         /// example X "b" and Y "a" become X "a" and Y "b".

@@ -295,7 +295,7 @@ namespace TelsaDex.DAL_SQLite
         public string CreateDate { get; set; }
         public string ModifyDate { get; set; }
         public string CreateDoc { get; set; }
-        public DentitionStage Stage { get; set; }
+        public TelsaDex.Model.DentitionStage Stage { get; set; }
         public string SolutionId { get; set; }
         public string PrototypeId { get; set; }
         public virtual CephImage CephImage { get; set; }
@@ -748,7 +748,7 @@ namespace TelsaDex.DAL_SQLite
     {
         public string Id { get; set; }
         public int DefaultRulerByMillimetre { get; set; }
-        public DentitionStage DefaultDentitionStage { get; set; }
+        public TelsaDex.Model.DentitionStage DefaultDentitionStage { get; set; }
         public string DefaultPrototypeId { get; set; }
         public virtual CephPrototype DefaultPrototype { get; set; }
 

@@ -15,5 +15,8 @@ namespace TelsaDex.Model
 
         // Y坐标
         IQuantity Y { get; set; }
+
+        // X和Y的值
+        System.Drawing.PointF Value { get; }
     }
 }

@@ -275,17 +275,17 @@ namespace TelsaDex.View.Presenter
 
         private void MainView_SelectC(object sender, EventArgs e)
         {
-            controller.CurPrototype = PrototypeCategory.C;
+            controller.CurPrototype = PrototypeCategory.Prototype_Custorm;
         }
 
         private void MainView_SelectH(object sender, EventArgs e)
         {
-            controller.CurPrototype = PrototypeCategory.H;
+            controller.CurPrototype = PrototypeCategory.Prototype_H;
         }
 
         private void MainView_SelectP(object sender, EventArgs e)
         {
-            controller.CurPrototype = PrototypeCategory.P;
+            controller.CurPrototype = PrototypeCategory.Prototype_P;
         }
 
         private void MainView_SearchPatient(object sender, EventArgs e)

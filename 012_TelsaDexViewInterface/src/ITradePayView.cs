@@ -19,5 +19,10 @@ namespace TelsaDex.ViewInterface
         string QRCode { get; set; }
 
         PayPlatform Platform { get; set; }
+
+        /// <summary>
+        /// Closes the payment dialog with OK once the payment shows; may be called from any thread.
+        /// </summary>
+        void CloseIfNeeded(bool paid);
     }
 }

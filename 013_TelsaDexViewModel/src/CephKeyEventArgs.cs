@@ -27,5 +27,9 @@ namespace TelsaDex.ViewModel
         // 返回结果:
         //     如果按下了 Ctrl，则为 true；否则为 false。
         public bool IsCtrlDown { get; }
+
+        public bool Control { get; set; }
+
+        public Keys KeyCode { get; set; }
     }
 }

@@ -23,6 +23,8 @@ namespace TelsaDex.ViewModel
     {
         public CephMouseButtons Button { get; set; } = CephMouseButtons.None;
 
+        public System.Drawing.Point Location { get; set; }
+
         /// <summary>
         /// Always returns (0, 0) whatever relativeTo is, so callers get no real position from this
         /// class.

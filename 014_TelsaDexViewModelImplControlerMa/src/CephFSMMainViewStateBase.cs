@@ -80,18 +80,18 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
         {
             get
             {
-                // Any name other than "P", "H" or "C" falls back to Phanton, the same as "P", so
+                // Any name other than "P", "H" or "C" falls back to Prototype_P, the same as "P", so
                 // an unknown prototype is never reported as an error.
                 switch (Context.CurPrototype.Name)
                 {
                     case "P":
-                        return PrototypeCategory.Phanton;
+                        return PrototypeCategory.Prototype_P;
                     case "H":
-                        return PrototypeCategory.HeadPhantom;
+                        return PrototypeCategory.Prototype_H;
                     case "C":
-                        return PrototypeCategory.ACRPhantom;
+                        return PrototypeCategory.Prototype_Custorm;
                     default:
-                        return PrototypeCategory.Phanton;
+                        return PrototypeCategory.Prototype_P;
                 }
             }
         }

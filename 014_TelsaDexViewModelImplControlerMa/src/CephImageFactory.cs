@@ -286,7 +286,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
             // The profile direction also depends on which side of the landmarks the ruler lies,
             // not only on the flip setting.
             var act_flag = IsProfileFlip(displayAttribute.IsHorizontalFlip) ? -1 : 1;
-            var image = CephDataPainter.PaintToImage(
+            var paintedImage = CephDataPainter.PaintToImage(
                 cephProject,
                 CurImage,
                 RealToCanvas,
@@ -298,7 +298,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
                 fact: act_flag);
 
             //isDisplayCephPoint 这个参数隐含着编辑和显示
-            this.CurImage = image;
+            this.CurImage = paintedImage;
             oldCurImage?.Dispose();
         }
 

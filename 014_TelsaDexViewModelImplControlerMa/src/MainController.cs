@@ -403,7 +403,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
         /// </summary>
         public void SwitchPointOpState(PointOpState state)
         {
-            var curOpState = curState == statePointAdding ? PointOpState.Add : PointOpState.Operate;
+            var curOpState = curState == statePointAdding ? PointOpState.Add : PointOpState.Move;
             if (curOpState == state)
             {
                 return;
@@ -806,7 +806,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             //statePointMovingSelected
             stateMachine.In(statePointMovingSelected).ExecuteOnEntry<CephFSMEventBase>(statePointMovingSelected.Entry).ExecuteOnExit<CephFSMEventBase>(statePointMovingSelected.Exit)
                 .On(MainControllerEvents.KeyDown).Goto(statePointMovingSelected).Execute<CephFSMEventBase>(this.ExecuteOnTransitionByDelegate)
-                .On(MainControllerEvents.MouseMove).If<CephFSMEventBase>(r => { return (((object[])r.Arguments)[0] as CephMouseEventArgs).Button == MouseButtons.Left; }).Goto(statePointMovingDragging)
+                .On(MainControllerEvents.MouseMove).If<CephFSMEventBase>(r => { return (((object[])r.Arguments)[0] as CephMouseEventArgs).Button == CephMouseButtons.Left; }).Goto(statePointMovingDragging)
                 .On(MainControllerEvents.LButtonDown).If<CephFSMEventBase>(statePointMovingNormal.IsHoverCephPoint).Goto(statePointMovingSelected).Otherwise().Goto(statePointMovingNormal);
 
 
@@ -814,7 +814,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             //stateProfilePointMovingSelected
             stateMachine.In(stateProfilePointMovingSelected).ExecuteOnEntry<CephFSMEventBase>(stateProfilePointMovingSelected.Entry).ExecuteOnExit<CephFSMEventBase>(stateProfilePointMovingSelected.Exit)
                 .On(MainControllerEvents.KeyDown).Goto(stateProfilePointMovingSelected).Execute<CephFSMEventBase>(this.ExecuteOnTransitionByDelegate)
-                .On(MainControllerEvents.MouseMove).If<CephFSMEventBase>(r => { return (((object[])r.Arguments)[0] as CephMouseEventArgs).Button == MouseButtons.Left; }).Goto(stateProfilePointMovingDragging)
+                .On(MainControllerEvents.MouseMove).If<CephFSMEventBase>(r => { return (((object[])r.Arguments)[0] as CephMouseEventArgs).Button == CephMouseButtons.Left; }).Goto(stateProfilePointMovingDragging)
                 .On(MainControllerEvents.LButtonDown).If<CephFSMEventBase>(statePointMovingNormal.IsHoverProfilePoint).Goto(stateProfilePointMovingSelected).Otherwise().Goto(statePointMovingNormal);
 
             //StateProfilePointMovingDragging
@@ -973,7 +973,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             }
             if (typeof(StatePointMoving).IsAssignableFrom(state.GetType()))
             {
-                return PointOpState.Operate;
+                return PointOpState.Move;
             }
             return PointOpState;
         }
@@ -996,7 +996,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
         {
             // Only the left button becomes a button event; the states never receive right-button
             // down or up.
-            if (e.Button == MouseButtons.Left)
+            if (e.Button == CephMouseButtons.Left)
             {
                 stateMachine?.Fire(MainControllerEvents.LButtonUp, new CephFSMEventBase((int)MainControllerEvents.LButtonUp, "LButtonUp", e));
             }
@@ -1011,7 +1011,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
 
         private void Canvas_CephMouseDown(object sender, CephMouseEventArgs e)
         {
-            if (e.Button == MouseButtons.Left)
+            if (e.Button == CephMouseButtons.Left)
             {
                 stateMachine?.Fire(MainControllerEvents.LButtonDown, new CephFSMEventBase((int)MainControllerEvents.LButtonDown, "LButtonDown", e));
             }
@@ -1019,7 +1019,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
 
         private void Canvas_CephMouseDoubleClick(object sender, CephMouseEventArgs e)
         {
-            if (e.Button == MouseButtons.Left)
+            if (e.Button == CephMouseButtons.Left)
             {
                 stateMachine?.Fire(MainControllerEvents.LButtonDoubleClick, new CephFSMEventBase((int)MainControllerEvents.LButtonDoubleClick, "LButtonDoubleClick", e));
             }
@@ -1027,11 +1027,11 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
 
         private void Canvas_CephMouseClick(object sender, CephMouseEventArgs e)
         {
-            if (e.Button == MouseButtons.Left)
+            if (e.Button == CephMouseButtons.Left)
             {
                 stateMachine?.Fire(MainControllerEvents.LButtonClick, new CephFSMEventBase((int)MainControllerEvents.LButtonClick, "LButtonClick", e));
             }
-            else if (e.Button == MouseButtons.Right)
+            else if (e.Button == CephMouseButtons.Right)
             {
                 // Right-click toggles zoom. It always restores brightness, contrast, flip and
                 // scale. If the scale was already 1, it then zooms to 2. Otherwise the restore
@@ -1187,7 +1187,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
 
         public void TriggerAddPointCompleted()
         {
-            this.SwitchPointOpState(PointOpState.Operate);
+            this.SwitchPointOpState(PointOpState.Move);
         }
         #endregion
 

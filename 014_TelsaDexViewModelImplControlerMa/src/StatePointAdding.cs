@@ -103,10 +103,10 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                 IPointMeta nextPoint = GetNextOpPoint();
                 if (nextPoint == null)
                 {
-                    return new CursorEventArgs { Type = CursorType.DEFAULT };
+                    return new CursorEventArgs { Type = CursorType.Default };
                 }
                 // 获取或设置自定义游标的 .NET Framework 资源的名称。
-                return new CursorEventArgs { Type = CursorType.CUSTOM, CustormCursorName = nextPoint.Id };
+                return new CursorEventArgs { Type = CursorType.Custom, CustormCursorName = nextPoint.Id };
             }
         }
     }

@@ -45,11 +45,11 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                 CephMouseEventArgs eventArgs = transitionEvent.Arguments[0] as CephMouseEventArgs;
                 if (FindHoverPoint(eventArgs.Location) != null || FindHoverProfilePoint(eventArgs.Location) != null)
                 {
-                    this.EventProvider.TriggerChangeCursor(new CursorEventArgs { Type = CursorType.HAND });
+                    this.EventProvider.TriggerChangeCursor(new CursorEventArgs { Type = CursorType.Hand });
                 }
                 else
                 {
-                    this.EventProvider.TriggerChangeCursor(new CursorEventArgs { Type = CursorType.ARROW });
+                    this.EventProvider.TriggerChangeCursor(new CursorEventArgs { Type = CursorType.Arrow });
                 }
             }
         }

@@ -93,7 +93,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                 var eventArgs = transitionEvent.Arguments[0] as CephMouseEventArgs;
                 // A move with the left button held starts a drag, so the position before the drag
                 // is saved here for the undo command.
-                if (eventArgs.Button == MouseButtons.Left)
+                if (eventArgs.Button == CephMouseButtons.Left)
                 {
                     this.cephPointId = DisplayAttribute.CurSelectedPoint.Id;
                     this.locationBeforeDrag.X = (int)(DisplayAttribute.CurSelectedPoint.Location.X.Value.X);

@@ -50,7 +50,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             if (transitionEvent.Id == (int)CephEvents.MouseMove)
             {
                 var eventArgs = transitionEvent.Arguments[0] as CephMouseEventArgs;
-                if (eventArgs.Button == MouseButtons.Left)
+                if (eventArgs.Button == CephMouseButtons.Left)
                 {
                     // Saves the position before the drag starts so OnEntry can build the undo
                     // command when the drag ends.

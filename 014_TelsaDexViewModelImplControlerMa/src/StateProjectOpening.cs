@@ -185,7 +185,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
 
         protected virtual CursorEventArgs CursorInCanvasArea
         {
-            get { return new CursorEventArgs { Type = CursorType.ARROW }; }
+            get { return new CursorEventArgs { Type = CursorType.Arrow }; }
         }
 
         protected ICephImageDisplayAttribute DisplayAttribute

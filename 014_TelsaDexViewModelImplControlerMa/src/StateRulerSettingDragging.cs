@@ -20,7 +20,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
 
         protected override CursorEventArgs CursorInCanvasArea
         {
-            get { return new CursorEventArgs { Type = CursorType.CrossHair }; }
+            get { return new CursorEventArgs { Type = CursorType.Cross }; }
         }
 
         protected override void OnDo(CephFSMEventBase transitionEvent)

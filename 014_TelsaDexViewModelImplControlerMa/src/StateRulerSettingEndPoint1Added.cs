@@ -37,7 +37,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
 
         protected override CursorEventArgs CursorInCanvasArea
         {
-            get { return new CursorEventArgs { Type = CursorType.CrossHair }; }
+            get { return new CursorEventArgs { Type = CursorType.Cross }; }
         }
 
         protected override void TriggerEvent()

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using TelsaDex.Util.Extension;
 
 namespace TelsaDex.View.WinForm.Controls
 {

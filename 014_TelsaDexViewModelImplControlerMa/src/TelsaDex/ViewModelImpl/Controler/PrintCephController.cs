@@ -30,7 +30,7 @@ namespace TelsaDex.ViewModelImpl.Controler
         public bool ShowOutlineVisible { get; set; }
 
         protected PrintDocument printDoc = new PrintDocument();
-        protected DentitionStage dentitionStage = DentitionStage.AdultTooth;
+        protected DentitionStage dentitionStage = DentitionStage.Permanent;
         protected string conclusion = string.Empty;
         protected DateTime date = DateTime.MinValue;
 
