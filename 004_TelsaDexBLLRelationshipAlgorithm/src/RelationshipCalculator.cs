@@ -39,7 +39,7 @@ namespace TelsaDex.BLL.RelationshipAlgorithm {
 
             double SNA2NB, ANB2NB_ANS, ANS2NB_Pog;
 
-            if (!R_AB_MP(points, out SNA2NB) || !R_PP_FH(points, out ANB2NB_ANS) ||
+            if (!R_AB_NP(points, out SNA2NB) || !R_PP_FH(points, out ANB2NB_ANS) ||
                 !R_NP_FH(points, out ANS2NB_Pog)) {
                 return false;
             }
