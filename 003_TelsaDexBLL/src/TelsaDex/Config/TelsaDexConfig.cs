@@ -8,6 +8,9 @@ namespace TelsaDex.Config
         /// </summary>
         private static readonly bool isRelease = true;
 
+        // The server's host: the .config's ServerHost (this machine, where the stand-in runs).
+        private static readonly string host = System.Configuration.ConfigurationManager.AppSettings["ServerHost"];
+
         //服务器地址
         public static string AsynNotifyUrl
         {
@@ -15,11 +18,11 @@ namespace TelsaDex.Config
             {
                 if (isRelease)
                 {
-                    return "http://203.0.113.10:17385";
+                    return "http://" + host + ":17385";
                 }
                 else
                 {
-                    return "http://203.0.113.10:18385";
+                    return "http://" + host + ":18385";
                 }
             }
         }
@@ -32,11 +35,11 @@ namespace TelsaDex.Config
             {
                 if (isRelease)
                 {
-                    return "http://203.0.113.10:17386";
+                    return "http://" + host + ":17386";
                 }
                 else
                 {
-                    return "http://203.0.113.10:18386";
+                    return "http://" + host + ":18386";
                 }
             }
         }
