@@ -85,8 +85,9 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
         protected override void OnDo(CephFSMEventBase transitionEvent)
         {
             base.OnDo(transitionEvent);
-            // Only these events change the points, so only they need a redraw.
-            if (transitionEvent.Id == (int)CephEvents.ResetLndividuallyPoint || transitionEvent.Id == (int)CephEvents.PrototypeChanged || transitionEvent.Id == (int)CephEvents.Undo || transitionEvent.Id == (int)CephEvents.Redo)
+            // Only these events change the points or show them again, so only they need a redraw.
+            if (transitionEvent.Id == (int)CephEvents.ResetLndividuallyPoint || transitionEvent.Id == (int)CephEvents.PrototypeChanged || transitionEvent.Id == (int)CephEvents.Undo || transitionEvent.Id == (int)CephEvents.Redo
+                || transitionEvent.Id == (int)MainControllerEvents.SwitchPointDisplayState)
             {
                 var factory = CephImageFactory.GetFactoryInstance(this.DisplayAttribute, Context.CurProject);
                 factory.RedrawImage();

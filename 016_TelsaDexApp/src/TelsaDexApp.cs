@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using System.Windows.Forms;
 using Microsoft.Practices.Unity;
 using TelsaDex.DI;
+using TelsaDex.View.Presenter;
 
 namespace TelsaDex.App
 {
@@ -35,7 +37,11 @@ namespace TelsaDex.App
         [STAThread]
         private static void Main()
         {
-            GetMainContainer();
+            TelsaDex.DAL_SQLite.DatabaseCreator.CreateIfMissing();
+            Application.EnableVisualStyles();
+            MainPresenter presenter = GetMainContainer().Resolve<MainPresenter>();
+            presenter.Initialize();
+            Application.Run((Form)presenter.View);
         }
 
         private static string ReadMachineId()

@@ -1,5 +1,6 @@
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Unity.InterceptionExtension;
+using TelsaDex.AOP.DI.Extension;
 using TelsaDex.AOP.Interception;
 using TelsaDex.AOP.Interception.Logging;
 using TelsaDex.BLL;
@@ -7,7 +8,11 @@ using TelsaDex.BLL.RelationshipAlgorithm;
 using TelsaDex.Common.PhysicalQuantity;
 using TelsaDex.DAL_SQLite;
 using TelsaDex.Model;
+using TelsaDex.View.Presenter;
+using TelsaDex.View.WinForm;
+using TelsaDex.ViewInterface;
 using TelsaDex.ViewModel;
+using TelsaDex.ViewModelImpl.Controler;
 using TelsaDex.ViewModelImpl.Controler.Main;
 
 namespace TelsaDex.DI
@@ -27,6 +32,8 @@ namespace TelsaDex.DI
                 .AddCallHandler(new LoggingCallHandler());
             RegisterModel(container);
             RegisterContexts(container);
+            RegisterViews(container);
+            RegisterPresenters(container);
             return container;
         }
 
@@ -75,6 +82,41 @@ namespace TelsaDex.DI
             RegisterIntercepted<IPatientInfoContext, PatientInfoContext>(container);
             container.RegisterType<ICustomPrototypeDataPainter, CustomPrototypeDataPainterImpl>();
             container.RegisterType<IMainController, MainController>(new ContainerControlledLifetimeManager());
+        }
+
+        private static void RegisterViews(IUnityContainer container)
+        {
+            // The main window and its panes are one each; dialogs are new on each resolve.
+            container.RegisterType<MainForm>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IMainView>(new InjectionFactory(c => c.Resolve<MainForm>()));
+            container.RegisterType<IPatientAreaView>(new InjectionFactory(c => c.Resolve<MainForm>().PatientArea));
+            container.RegisterType<ICanvas>(new InjectionFactory(c => c.Resolve<MainForm>().Canvas));
+            container.RegisterType<IImageOperAreaView>(new InjectionFactory(c => c.Resolve<MainForm>().ImageOperArea));
+            container.RegisterType<IResultAreaView>(new InjectionFactory(c => c.Resolve<MainForm>().ResultArea));
+            container.RegisterType<ISourcePointsAreaView>(new InjectionFactory(c => c.Resolve<MainForm>().SourcePointsArea));
+            container.RegisterType<ISetRulerView, SetRulerForm>();
+            container.RegisterType<IConnectNetworkView, ConnectNetworkForm>();
+            container.RegisterType<IOverdueNotifyView, OverdueNotifyForm>();
+            container.RegisterType<IAddShortcutView, AddShortcutForm>();
+            container.RegisterType<IImportantNotifyView, ImportantNotifyForm>();
+        }
+
+        private static void RegisterPresenters(IUnityContainer container)
+        {
+            container.RegisterType<MainPresenter>(new ContainerControlledLifetimeManager());
+            container.AddNewExtension<PresenterInitializeExtension>();
+            // The report's print controller gets the Context as its Model while it is built.
+            var printModel = new RuntimePropertyInjectionValue { Type = typeof(PrintCephController), Name = "Model" };
+            container.RegisterInstance(printModel);
+            container.AddNewExtension<RuntimePropertyInjectionExtension>();
+            printModel.PropertyValue = container.Resolve<IPrintContext>();
+            container.RegisterType<IPrintController, PrintCephController>();
+            // The comparison and the overlay register their print model under these names just
+            // before they print.
+            container.RegisterType<PrintComparePresenter>(new InjectionFactory(c => new PrintComparePresenter(
+                c.Resolve<IPrintView>(), new PrintCompareController(c.Resolve<IComparePrintContext>("ComparePrintContext")))));
+            container.RegisterType<PrintFusionPresenter>(new InjectionFactory(c => new PrintFusionPresenter(
+                c.Resolve<IPrintView>(), new PrintFusionController(c.Resolve<IFusionPrintContext>("FusionPrintContext")))));
         }
 
         private static void RegisterIntercepted<TFrom, TTo>(IUnityContainer container) where TTo : TFrom
