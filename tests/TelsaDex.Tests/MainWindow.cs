@@ -24,7 +24,7 @@ namespace TelsaDex.Tests
     /// The program's main window as Main starts it, on a database made from the shipped script, for
     /// the tests of the jobs done in it. One per test run, like the program's.
     /// </summary>
-    internal class MainWindow
+    internal partial class MainWindow
     {
         private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
         public static readonly IUnityContainer Container = TelsaDexApp.GetMainContainer();

@@ -99,6 +99,10 @@ namespace TelsaDex.DI
             container.RegisterType<IOverdueNotifyView, OverdueNotifyForm>();
             container.RegisterType<IAddShortcutView, AddShortcutForm>();
             container.RegisterType<IImportantNotifyView, ImportantNotifyForm>();
+            // Project dialogs.
+            // Settings dialogs.
+            // Print, comparison and overlay dialogs.
+            // Help and purchase dialogs.
         }
 
         private static void RegisterPresenters(IUnityContainer container)
