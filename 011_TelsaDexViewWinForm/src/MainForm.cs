@@ -166,14 +166,6 @@ namespace TelsaDex.View.WinForm
         public event EventHandler ExportIamge;
         public event EventHandler MainViewShown;
 
-        /// <summary>
-        /// The message enums have the values of the message box's.
-        /// </summary>
-        public MessageResult ShowMessage(string msg, string caption, MessageButtons btn, MessageIcon icon, MessageDefaultButton def)
-        {
-            return (MessageResult)MessageBox.Show(this, msg, caption, (MessageBoxButtons)btn, (MessageBoxIcon)icon, (MessageBoxDefaultButton)def);
-        }
-
         public void ChangeCursor(CursorEventArgs type)
         {
             switch (type.Type)

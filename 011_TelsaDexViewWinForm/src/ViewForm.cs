@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using TelsaDex.Model;
 using TelsaDex.ViewInterface;
 
 namespace TelsaDex.View.WinForm
@@ -35,6 +36,14 @@ namespace TelsaDex.View.WinForm
         void IView.Show(IView owner)
         {
             Show(owner as IWin32Window);
+        }
+
+        /// <summary>
+        /// The message enums have the values of the message box's.
+        /// </summary>
+        public MessageResult ShowMessage(string msg, string caption, MessageButtons btn, MessageIcon icon, MessageDefaultButton def)
+        {
+            return (MessageResult)MessageBox.Show(this, msg, caption, (MessageBoxButtons)btn, (MessageBoxIcon)icon, (MessageBoxDefaultButton)def);
         }
 
         /// <summary>

@@ -102,6 +102,9 @@ namespace TelsaDex.DI
             // Project dialogs.
             // Settings dialogs.
             // Print, comparison and overlay dialogs.
+            container.RegisterType<IPrintView, PrintForm>();
+            container.RegisterType<IDataCompareView, DataCompareForm>();
+            container.RegisterType<IImageFusionView, ImageFusionForm>();
             // Help and purchase dialogs.
         }
 
