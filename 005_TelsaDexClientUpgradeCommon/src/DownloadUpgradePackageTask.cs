@@ -41,7 +41,7 @@ namespace TelsaDex.ClientUpgrade.Common
 
         public void CancelAsync()
         {
-            this.downloadClient.CancelAsync();
+            this.downloadClient?.CancelAsync();
         }
 
         public void StartAsync()
