@@ -100,6 +100,10 @@ namespace TelsaDex.DI
             container.RegisterType<IAddShortcutView, AddShortcutForm>();
             container.RegisterType<IImportantNotifyView, ImportantNotifyForm>();
             // Project dialogs.
+            container.RegisterType<ISaveDataView, SaveDataForm>();
+            container.RegisterType<IEditPatientInfoView, EditPatientForm>();
+            container.RegisterType<ISearchPatientProjectView, SearchPatientProjectForm>();
+            container.RegisterType<IEditDataView, EditDataForm>();
             // Settings dialogs.
             // Print, comparison and overlay dialogs.
             // Help and purchase dialogs.
