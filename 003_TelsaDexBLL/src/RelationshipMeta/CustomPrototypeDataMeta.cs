@@ -13,13 +13,13 @@ namespace TelsaDex.BLL.RelationshipMeta
         private static Dictionary<string, Point> pointLocations = new Dictionary<string, Point>();
 
         /// <summary>
-        /// Runs once, on first use of the type. The image path is relative to the working
-        /// directory. If loading throws, every later access to this type throws
+        /// Runs once, on first use of the type. The image path is relative to the program's
+        /// folder. If loading throws, every later access to this type throws
         /// TypeInitializationException.
         /// </summary>
         static CustomPrototypeDataMeta()
         {
-            baseImage = Image.FromFile(@"RelationshipMeta\baseImage.jpg");
+            baseImage = Image.FromFile(Util.PathHelper.GetAppPath(@"RelationshipMeta\baseImage.jpg"));
 
             // Keys must be unique, because Add throws on a duplicate. Points are pixel coordinates
             // on baseImage, with the origin at the top left.

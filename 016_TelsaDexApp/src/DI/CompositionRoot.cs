@@ -101,6 +101,9 @@ namespace TelsaDex.DI
             container.RegisterType<IImportantNotifyView, ImportantNotifyForm>();
             // Project dialogs.
             // Settings dialogs.
+            container.RegisterType<IEditClinicInfoView, EditClinicInfoForm>();
+            container.RegisterType<IEditOtherInfoView, EditOtherInfoForm>();
+            container.RegisterType<ICustomPointsView, CustomPointsForm>();
             // Print, comparison and overlay dialogs.
             // Help and purchase dialogs.
         }
