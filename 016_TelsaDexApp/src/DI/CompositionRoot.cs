@@ -105,6 +105,9 @@ namespace TelsaDex.DI
             container.RegisterType<ISearchPatientProjectView, SearchPatientProjectForm>();
             container.RegisterType<IEditDataView, EditDataForm>();
             // Settings dialogs.
+            container.RegisterType<IEditClinicInfoView, EditClinicInfoForm>();
+            container.RegisterType<IEditOtherInfoView, EditOtherInfoForm>();
+            container.RegisterType<ICustomPointsView, CustomPointsForm>();
             // Print, comparison and overlay dialogs.
             // Help and purchase dialogs.
         }
