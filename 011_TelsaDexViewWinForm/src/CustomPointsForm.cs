@@ -30,18 +30,7 @@ namespace TelsaDex.View.WinForm
             ClientSize = new Size(646, 580);
             Controls.Add(list);
             Controls.Add(picture);
-            // OK closes the dialog only once the presenter took the values: Mono closes a modal form
-            // as soon as its DialogResult is set, so a refusal could not keep it open after that.
-            Button ok = AddDialogButtons();
-            ok.DialogResult = DialogResult.None;
-            ok.Click += (s, e) =>
-            {
-                if (Check(CheckSelectNumber, Boxes.Count(r => r.Checked)))
-                {
-                    OK?.Invoke(this, EventArgs.Empty);
-                    DialogResult = DialogResult.OK;
-                }
-            };
+            AddDialogButtons(accept: () => Check(CheckSelectNumber, Boxes.Count(r => r.Checked)) && Accepted(OK));
         }
 
         private IEnumerable<CheckBox> Boxes

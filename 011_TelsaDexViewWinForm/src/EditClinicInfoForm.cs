@@ -28,18 +28,7 @@ namespace TelsaDex.View.WinForm
             AddLabel("地址", 20, 90);
             AddLabel("网址", 20, 125);
             Controls.AddRange(new Control[] { name, tel, address, web });
-            // OK closes the dialog only once the presenter took the values: Mono closes a modal form
-            // as soon as its DialogResult is set, so a refusal could not keep it open after that.
-            Button ok = AddDialogButtons();
-            ok.DialogResult = DialogResult.None;
-            ok.Click += (s, e) =>
-            {
-                if (Check(CheckNumber, tel.Text))
-                {
-                    OK?.Invoke(this, EventArgs.Empty);
-                    DialogResult = DialogResult.OK;
-                }
-            };
+            AddDialogButtons(accept: () => Check(CheckNumber, tel.Text) && Accepted(OK));
         }
 
         /// <summary>

@@ -23,15 +23,7 @@ namespace TelsaDex.View.WinForm
             AddLabel("制作者", 20, 50);
             Controls.Add(saveName);
             Controls.Add(maker);
-            AddDialogButtons().Click += (s, e) =>
-            {
-                if (!Check(CheckSaveName, saveName.Text))
-                {
-                    DialogResult = DialogResult.None;
-                    return;
-                }
-                OK?.Invoke(this, EventArgs.Empty);
-            };
+            AddDialogButtons(accept: () => Check(CheckSaveName, saveName.Text) && Accepted(OK));
         }
 
         public string SaveName { get { return saveName.Text; } set { saveName.Text = value; } }

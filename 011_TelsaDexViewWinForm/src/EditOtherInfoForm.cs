@@ -33,18 +33,7 @@ namespace TelsaDex.View.WinForm
             stage.Items.AddRange(new object[] { DentitionStage.Primary.GetDescription(), DentitionStage.Permanent.GetDescription() });
             Controls.AddRange(new Control[] { ruler, prototype, stage });
             CheckTyping(ruler, () => CheckNum);
-            // OK closes the dialog only once the presenter took the values: Mono closes a modal form
-            // as soon as its DialogResult is set, so a refusal could not keep it open after that.
-            Button ok = AddDialogButtons();
-            ok.DialogResult = DialogResult.None;
-            ok.Click += (s, e) =>
-            {
-                if (Check(CheckRuler, ruler.Text))
-                {
-                    OK?.Invoke(this, EventArgs.Empty);
-                    DialogResult = DialogResult.OK;
-                }
-            };
+            AddDialogButtons(accept: () => Check(CheckRuler, ruler.Text) && Accepted(OK));
         }
 
         public string DefaultRulerLength { get { return ruler.Text; } set { ruler.Text = value; } }

@@ -40,16 +40,7 @@ namespace TelsaDex.View.WinForm
             telType.SelectedIndex = 0;
             Controls.AddRange(new Control[] { name, male, female, age, tel, telType, memo });
             CheckTyping(age, () => CheckNumber);
-            ok = AddDialogButtons();
-            ok.Click += (s, e) =>
-            {
-                if (!Check(CheckPatientName, name.Text) || !Check(CheckTel, tel.Text))
-                {
-                    DialogResult = DialogResult.None;
-                    return;
-                }
-                OK?.Invoke(this, EventArgs.Empty);
-            };
+            ok = AddDialogButtons(accept: () => Check(CheckPatientName, name.Text) && Check(CheckTel, tel.Text) && Accepted(OK));
         }
 
         /// <summary>

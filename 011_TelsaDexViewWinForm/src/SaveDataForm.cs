@@ -32,15 +32,7 @@ namespace TelsaDex.View.WinForm
             Controls.AddRange(new Control[] { saveName, maker, patientInfo, newPatient, searchPatient });
             newPatient.Click += (s, e) => NewPatient?.Invoke(this, EventArgs.Empty);
             searchPatient.Click += (s, e) => SearchPatient?.Invoke(this, EventArgs.Empty);
-            AddDialogButtons("保存").Click += (s, e) =>
-            {
-                if (!Check(CheckSaveName, saveName.Text) || !Check(CheckPatientName, patient?.Name ?? string.Empty))
-                {
-                    DialogResult = DialogResult.None;
-                    return;
-                }
-                OK?.Invoke(this, EventArgs.Empty);
-            };
+            AddDialogButtons("保存", () => Check(CheckSaveName, saveName.Text) && Check(CheckPatientName, patient?.Name ?? string.Empty) && Accepted(OK));
         }
 
         public string SaveName { get { return saveName.Text; } set { saveName.Text = value; } }

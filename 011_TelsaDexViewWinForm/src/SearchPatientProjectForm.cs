@@ -58,9 +58,8 @@ namespace TelsaDex.View.WinForm
                     Search?.Invoke(this, EventArgs.Empty);
                 }
             };
-            ok = AddDialogButtons();
+            ok = AddDialogButtons(accept: () => Accepted(OK));
             ok.Enabled = false;
-            ok.Click += (s, e) => OK?.Invoke(this, EventArgs.Empty);
             AcceptButton = search;
             grid.SelectionChanged += (s, e) => ok.Enabled = SelectedInfo != null;
             grid.CellDoubleClick += (s, e) => ok.PerformClick();

@@ -21,15 +21,7 @@ namespace TelsaDex.View.WinForm
             AddLabel("mm", 175, 20);
             Controls.Add(length);
             CheckTyping(length, () => CheckNumber);
-            AddDialogButtons().Click += (s, e) =>
-            {
-                if (!Check(CheckRuler, length.Text))
-                {
-                    DialogResult = DialogResult.None;
-                    return;
-                }
-                OK?.Invoke(this, EventArgs.Empty);
-            };
+            AddDialogButtons(accept: () => Check(CheckRuler, length.Text) && Accepted(OK));
         }
 
         public string RulerValue { get { return length.Text; } set { length.Text = value; } }

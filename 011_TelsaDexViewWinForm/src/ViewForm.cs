@@ -38,11 +38,20 @@ namespace TelsaDex.View.WinForm
         }
 
         /// <summary>
-        /// A dialog with an OK and a Cancel button at its bottom right.
+        /// A dialog with an OK and a Cancel button at its bottom right. OK closes it once accept,
+        /// where there is one, takes the values; the OK button sets the dialog's result itself,
+        /// because Mono closes a modal form as soon as its result is set.
         /// </summary>
-        protected Button AddDialogButtons(string okText = "确定")
+        protected Button AddDialogButtons(string okText = "确定", Func<bool> accept = null)
         {
-            var ok = new Button { Text = okText, DialogResult = DialogResult.OK, Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+            var ok = new Button { Text = okText, Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+            ok.Click += (s, e) =>
+            {
+                if (accept == null || accept())
+                {
+                    DialogResult = DialogResult.OK;
+                }
+            };
             var cancel = new Button { Text = "取消", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
             cancel.Location = new Point(ClientSize.Width - cancel.Width - 12, ClientSize.Height - cancel.Height - 12);
             ok.Location = new Point(cancel.Left - ok.Width - 8, cancel.Top);
@@ -89,6 +98,15 @@ namespace TelsaDex.View.WinForm
                 MessageBox.Show(this, args.ErrorMsg, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             return !args.IsError;
+        }
+
+        /// <summary>
+        /// Raises the dialog's OK event: the presenter takes the values.
+        /// </summary>
+        protected bool Accepted(EventHandler ok)
+        {
+            ok?.Invoke(this, EventArgs.Empty);
+            return true;
         }
 
         protected Label AddLabel(string text, int x, int y)

@@ -38,6 +38,10 @@ namespace TelsaDex.App
         private static void Main()
         {
             TelsaDex.DAL_SQLite.DatabaseCreator.CreateIfMissing();
+            // Under Mono a synchronous WCF call made on a thread that has the Windows Forms
+            // synchronization context can wait for that thread until it times out, and the program
+            // calls its server from the window's thread; nothing of it posts to that context.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             Application.EnableVisualStyles();
             MainPresenter presenter = GetMainContainer().Resolve<MainPresenter>();
             presenter.Initialize();

@@ -157,11 +157,14 @@ namespace TelsaDex.Tests
                     form.RulerValue = string.Empty;
                     Ui.AnswerMessage(DialogResult.OK, texts: messages);
                     ((Button)form.AcceptButton).PerformClick();
-                    Assert.True(form.Visible);
-                    form.RulerValue = "0";
-                    Assert.Equal(string.Empty, form.RulerValue);
-                    form.RulerValue = "25";
-                    ((Button)form.AcceptButton).PerformClick();
+                    // The refused dialog stays open for the next answer.
+                    Ui.Answer<SetRulerForm>(again =>
+                    {
+                        again.RulerValue = "0";
+                        Assert.Equal(string.Empty, again.RulerValue);
+                        again.RulerValue = "25";
+                        ((Button)again.AcceptButton).PerformClick();
+                    });
                 });
             });
             Assert.Equal("标尺长度不可以为空！", messages.Single());

@@ -14,25 +14,29 @@ namespace TelsaDex.Tests
     /// </summary>
     internal static class Ui
     {
-        private static readonly SynchronizationContext loop = StartLoop();
+        private static readonly Control loop = StartLoop();
         private static readonly List<Timer> answers = new List<Timer>();
         private static Exception failure;
 
-        private static SynchronizationContext StartLoop()
+        /// <summary>
+        /// Without the Windows Forms synchronization context, as the program's Main sets it.
+        /// </summary>
+        private static Control StartLoop()
         {
-            SynchronizationContext context = null;
+            Control control = null;
             var ready = new ManualResetEventSlim();
             var thread = new Thread(() =>
             {
-                context = new WindowsFormsSynchronizationContext();
-                SynchronizationContext.SetSynchronizationContext(context);
+                WindowsFormsSynchronizationContext.AutoInstall = false;
+                control = new Control();
+                control.CreateControl();
                 ready.Set();
                 Application.Run();
             }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.Wait();
-            return context;
+            return control;
         }
 
         /// <summary>
@@ -41,7 +45,7 @@ namespace TelsaDex.Tests
         public static void Run(Action action)
         {
             Exception error = null;
-            loop.Send(_ =>
+            loop.Invoke((Action)(() =>
             {
                 try
                 {
@@ -55,7 +59,7 @@ namespace TelsaDex.Tests
                 answers.Clear();
                 error = failure ?? error;
                 failure = null;
-            }, null);
+            }));
             if (error != null)
             {
                 ExceptionDispatchInfo.Capture(error).Throw();
