@@ -100,7 +100,14 @@ namespace TelsaDex.DI
             container.RegisterType<IAddShortcutView, AddShortcutForm>();
             container.RegisterType<IImportantNotifyView, ImportantNotifyForm>();
             // Project dialogs.
+            container.RegisterType<ISaveDataView, SaveDataForm>();
+            container.RegisterType<IEditPatientInfoView, EditPatientForm>();
+            container.RegisterType<ISearchPatientProjectView, SearchPatientProjectForm>();
+            container.RegisterType<IEditDataView, EditDataForm>();
             // Settings dialogs.
+            container.RegisterType<IEditClinicInfoView, EditClinicInfoForm>();
+            container.RegisterType<IEditOtherInfoView, EditOtherInfoForm>();
+            container.RegisterType<ICustomPointsView, CustomPointsForm>();
             // Print, comparison and overlay dialogs.
             container.RegisterType<IPrintView, PrintForm>();
             container.RegisterType<IDataCompareView, DataCompareForm>();
