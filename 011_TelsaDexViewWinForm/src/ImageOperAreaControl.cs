@@ -76,10 +76,6 @@ namespace TelsaDex.View.WinForm
 
         private void SwitchPointOp(bool add)
         {
-            if (IsAddOrMovePoint == add)
-            {
-                return;
-            }
             IsAddOrMovePoint = add;
             ChangePointOpState?.Invoke(this, EventArgs.Empty);
         }

@@ -60,9 +60,8 @@ namespace TelsaDex.Tests
 
             // The report's print controller, as the print dialog gets it.
             window.NewProject();
-            using (var report = (PrintCephController)MainWindow.Container.Resolve<IPrintController>())
+            using (var report = Ui.Get(() => MainWindow.Container.Resolve<PrintCephController>()))
             {
-                Ui.Run(report.Initialize);
                 Assert.Equal("阳光口腔诊所", report.Clinic.Name);
                 Assert.Equal("010 1234-5678", report.Clinic.Telephone);
             }

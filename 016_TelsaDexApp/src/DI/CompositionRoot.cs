@@ -124,13 +124,13 @@ namespace TelsaDex.DI
             container.RegisterInstance(printModel);
             container.AddNewExtension<RuntimePropertyInjectionExtension>();
             printModel.PropertyValue = container.Resolve<IPrintContext>();
-            container.RegisterType<IPrintController, PrintCephController>();
+            container.RegisterType<IPrintController>(new InjectionFactory(c => new PagePrintController(c.Resolve<PrintCephController>())));
             // The comparison and the overlay register their print model under these names just
             // before they print.
             container.RegisterType<PrintComparePresenter>(new InjectionFactory(c => new PrintComparePresenter(
-                c.Resolve<IPrintView>(), new PrintCompareController(c.Resolve<IComparePrintContext>("ComparePrintContext")))));
+                c.Resolve<IPrintView>(), new PagePrintController(new PrintCompareController(c.Resolve<IComparePrintContext>("ComparePrintContext"))))));
             container.RegisterType<PrintFusionPresenter>(new InjectionFactory(c => new PrintFusionPresenter(
-                c.Resolve<IPrintView>(), new PrintFusionController(c.Resolve<IFusionPrintContext>("FusionPrintContext")))));
+                c.Resolve<IPrintView>(), new PagePrintController(new PrintFusionController(c.Resolve<IFusionPrintContext>("FusionPrintContext"))))));
         }
 
         private static void RegisterIntercepted<TFrom, TTo>(IUnityContainer container) where TTo : TFrom

@@ -75,7 +75,7 @@ namespace TelsaDex.ViewModelImpl.Controler
         public Image GetPreviewImage()
         {
             var oldPrintController = this.printDoc.PrintController;
-            var printPreController = new PreviewPrintController();
+            var printPreController = new PagePreviewPrintController();
             this.printDoc.PrintController = printPreController;
             this.printDoc.Print();
             this.printDoc.PrintController = oldPrintController;
