@@ -112,7 +112,9 @@ namespace TelsaDex.Tests
         public void Dispose()
         {
             Stop();
-            AppDomain.Unload(validatorDomain);
+            // The domain is not unloaded: under Mono, NLog set up in one domain after another
+            // domain that used it was unloaded crashes the runtime now and then (seen with the
+            // stand-in of HelpAndPurchaseJobTests).
             Directory.Delete(Folder, true);
         }
     }

@@ -103,6 +103,11 @@ namespace TelsaDex.DI
             // Settings dialogs.
             // Print, comparison and overlay dialogs.
             // Help and purchase dialogs.
+            container.RegisterType<IAboutView, AboutForm>();
+            container.RegisterType<IContactUsView, ContactUsForm>();
+            container.RegisterType<IFeedbackView, FeedbackForm>();
+            container.RegisterType<IPurchaseView, PurchaseForm>();
+            container.RegisterType<ITradePayView, TradePayForm>();
         }
 
         private static void RegisterPresenters(IUnityContainer container)
