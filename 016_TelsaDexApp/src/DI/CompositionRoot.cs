@@ -113,6 +113,11 @@ namespace TelsaDex.DI
             container.RegisterType<IDataCompareView, DataCompareForm>();
             container.RegisterType<IImageFusionView, ImageFusionForm>();
             // Help and purchase dialogs.
+            container.RegisterType<IAboutView, AboutForm>();
+            container.RegisterType<IContactUsView, ContactUsForm>();
+            container.RegisterType<IFeedbackView, FeedbackForm>();
+            container.RegisterType<IPurchaseView, PurchaseForm>();
+            container.RegisterType<ITradePayView, TradePayForm>();
         }
 
         private static void RegisterPresenters(IUnityContainer container)
