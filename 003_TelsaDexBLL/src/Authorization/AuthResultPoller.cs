@@ -45,7 +45,10 @@ namespace TelsaDex.BLL.Authorization
             this.maxCount = maxCount;
             this.oldAuth = oldAuth;
 
-            timer = new Timer(TimerCallback, null, dueTime, period);
+            // Started once the field holds it: with a due time of 0 the first tick can come
+            // before the constructor returns, and the tick uses the field.
+            timer = new Timer(TimerCallback, null, Timeout.Infinite, period);
+            timer.Change(dueTime, period);
         }
 
         public void Cancel()
