@@ -36,8 +36,8 @@ namespace TelsaDex.View.WinForm
         /// </summary>
         protected override void OnPaint(PaintEventArgs pevent)
         {
-            // This brush is created from trueBackColor before the state checks below reassign it.
-            // The fill therefore uses the value set by the previous paint or by OnCreateControl.
+            // The brush takes the background colour that the state checks below choose, before
+            // the fill.
             using (Brush bbr = new SolidBrush(trueBackColor))
             {
                 using (Brush wbr = new SolidBrush(Color.White))
@@ -89,6 +89,7 @@ namespace TelsaDex.View.WinForm
                     // The white fill must come first. The smaller coloured rectangle drawn after
                     // it leaves the white border showing.
                     pevent.Graphics.FillRectangle(wbr, pevent.ClipRectangle);
+                    ((SolidBrush)bbr).Color = trueBackColor;
                     pevent.Graphics.FillRectangle(bbr, temp);
 
                     if (!Enabled)

@@ -34,29 +34,6 @@ namespace TelsaDex.View.WinForm
             Controls.Add(platforms);
             ok = AddDialogButtons("去支付");
             ok.Enabled = false;
-            aliPay.CheckedChanged += (s, e) => PaintTwice(aliPay);
-            wxPay.CheckedChanged += (s, e) => PaintTwice(wxPay);
-        }
-
-        /// <summary>
-        /// DisableColorCustRadioButton fills its background with the colour its previous paint
-        /// chose, so a choice is painted twice to show its state at once.
-        /// </summary>
-        private static void PaintTwice(Control choice)
-        {
-            choice.Refresh();
-            choice.Refresh();
-        }
-
-        protected override void OnShown(EventArgs e)
-        {
-            base.OnShown(e);
-            PaintTwice(aliPay);
-            PaintTwice(wxPay);
-            foreach (Control choice in tradeTypes.Controls)
-            {
-                PaintTwice(choice);
-            }
         }
 
         public List<TradeTypeInfo> TradeTypeInfos
@@ -81,7 +58,6 @@ namespace TelsaDex.View.WinForm
                     {
                         info.Selected = choice.Checked;
                         ok.Enabled = infos.Any(r => r.Selected);
-                        PaintTwice(choice);
                     };
                     choice.Checked = info.Selected;
                 }
