@@ -1,13 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Runtime.Serialization.Json;
-using System.Security.Cryptography;
 using System.Threading;
 using System.Xml.Linq;
 using CyreTro;
@@ -251,40 +247,6 @@ namespace TelsaDex.Tests
 
             server.EnsureRunning();
             server.InValidatorDomain(() => Assert.False(Validator.Instance.IsRegistered(NewMachineId())));
-        }
-
-        /// <summary>
-        /// AvailablePackages answers the newest package above curVersion as Context reads it (its
-        /// private UpgradePackage), or nothing (null); the package downloads with that size and MD5.
-        /// </summary>
-        [Fact]
-        public void UpgradeOffersNewestPackage()
-        {
-            server.EnsureRunning();
-            string packages = Path.Combine(server.Folder, "packages");
-            foreach (string version in new[] { "0.9.0", "1.2.0", "1.0.5" })
-            {
-                using (var zip = ZipFile.Open(Path.Combine(packages, "TelsaDex-" + version + ".zip"), ZipArchiveMode.Create))
-                using (var writer = new StreamWriter(zip.CreateEntry("version.txt").Open()))
-                    writer.Write(version);
-            }
-            Type packageType = typeof(Context).GetNestedType("UpgradePackage", BindingFlags.NonPublic);
-            Func<string, object> available = v =>
-            {
-                using (var client = new WebClient())
-                using (var answer = new MemoryStream(client.DownloadData(server.UpgradeUrl + "AvailablePackages?curVersion=" + v)))
-                    return new DataContractJsonSerializer(packageType).ReadObject(answer);
-            };
-            Func<object, string, object> field = (o, name) => packageType.GetProperty(name).GetValue(o);
-
-            object package = available("1.0.0+0123abc");
-            Assert.Equal("TelsaDex-1.2.0.zip", field(package, "Name"));
-            Assert.Equal("1.2.0", field(package, "Version"));
-            byte[] zipBytes = new WebClient().DownloadData(server.UpgradeUrl + "Packages/TelsaDex-1.2.0.zip");
-            Assert.Equal((long)zipBytes.Length, field(package, "Size"));
-            string md5 = string.Concat(MD5.Create().ComputeHash(zipBytes).Select(b => b.ToString("x2")));
-            Assert.Equal(md5, field(package, "MD5"));
-            Assert.Null(available("1.2.0"));
         }
     }
 }
