@@ -68,7 +68,7 @@ namespace TelsaDex.Tests
         /// <summary>
         /// Two coordinates as QuantityFactory makes them, with the id of their point.
         /// </summary>
-        private static IPhysical2DPoint Location(string id, double x, double y)
+        internal static IPhysical2DPoint Location(string id, double x, double y)
         {
             IPhysical2DPoint location = container.Resolve<IPhysical2DPoint>();
             location.Id = id;

@@ -20,18 +20,10 @@ namespace TelsaDex.Tests
         /// </summary>
         private static void Place(ICephProject project, string pointMetaId, int x, int y)
         {
-            IQuantity xQuantity = QuantityFactory.NewQuantityWithUnitPoint(Guid.NewGuid().To32DigitsString());
-            xQuantity.Value.X = x;
-            IQuantity yQuantity = QuantityFactory.NewQuantityWithUnitPoint(Guid.NewGuid().To32DigitsString());
-            yQuantity.Value.X = y;
             ICephPoint point = container.Resolve<ICephPoint>();
             point.Id = Guid.NewGuid().To32DigitsString();
             point.PointMeta = new PointMeta { Id = pointMetaId };
-            IPhysical2DPoint location = container.Resolve<IPhysical2DPoint>();
-            location.Id = point.Id;
-            location.X = xQuantity;
-            location.Y = yQuantity;
-            point.Location = location;
+            point.Location = DatabaseTests.Location(point.Id, x, y);
             project.Points.Add(point);
         }
 
