@@ -35,9 +35,6 @@ namespace TelsaDex.View.WinForm
             before.Click += (s, e) => SelectBeforeImage?.Invoke(this, EventArgs.Empty);
             after.Click += (s, e) => SelectAfterImage?.Invoke(this, EventArgs.Empty);
             fusion.Click += (s, e) => SelectFusionImage?.Invoke(this, EventArgs.Empty);
-            before.MouseWheel += (s, e) => BeforeImageWheelEvent?.Invoke(this, e);
-            after.MouseWheel += (s, e) => AfterImageWheelEvent?.Invoke(this, e);
-            fusion.MouseWheel += (s, e) => FusionImageWheelEvent?.Invoke(this, e);
             points.Click += (s, e) => ShowPointsEvent?.Invoke(this, EventArgs.Empty);
             xRay.Click += (s, e) => ShowXRayEvent?.Invoke(this, EventArgs.Empty);
             lines.Click += (s, e) => ShowLinesEvent?.Invoke(this, EventArgs.Empty);
@@ -48,6 +45,29 @@ namespace TelsaDex.View.WinForm
         private static PictureBox NewPicture(int x)
         {
             return new PictureBox { Location = new Point(x, 40), Size = new Size(236, 236), SizeMode = PictureBoxSizeMode.Zoom, BorderStyle = BorderStyle.FixedSingle };
+        }
+
+        /// <summary>
+        /// Mono gives the wheel to the control with the focus, which a picture never has, and
+        /// from it to the form, with a place that isn't the form's: the form passes it on to the
+        /// picture under the cursor.
+        /// </summary>
+        protected override void OnMouseWheel(MouseEventArgs e)
+        {
+            base.OnMouseWheel(e);
+            Point cursor = PointToClient(MousePosition);
+            if (before.Bounds.Contains(cursor))
+            {
+                BeforeImageWheelEvent?.Invoke(this, e);
+            }
+            else if (after.Bounds.Contains(cursor))
+            {
+                AfterImageWheelEvent?.Invoke(this, e);
+            }
+            else if (fusion.Bounds.Contains(cursor))
+            {
+                FusionImageWheelEvent?.Invoke(this, e);
+            }
         }
 
         protected override void OnShown(EventArgs e)

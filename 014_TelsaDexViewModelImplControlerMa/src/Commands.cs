@@ -56,17 +56,15 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
         }
 
         public void Execute() {
-            // Stores whole-pixel positions in the model. An unknown meta id gives null here, and
-            // the next line throws.
+            // Moves through the context, as a drag does, so the results are recalculated. An
+            // unknown meta id gives null here, and the next line throws.
             var point = context.CurProject.Points.FirstOrDefault(r => r.PointMeta.Id == cephPointMetaId);
-            point.Location.X.Value.X = lastLocation.X;
-            point.Location.Y.Value.X = lastLocation.Y;
+            context.MoveCephPoint(point.Id, lastLocation);
         }
 
         public void UnExecute() {
             var point = context.CurProject.Points.FirstOrDefault(r => r.PointMeta.Id == cephPointMetaId);
-            point.Location.X.Value.X = locationBeforeDrag.X;
-            point.Location.Y.Value.X = locationBeforeDrag.Y;
+            context.MoveCephPoint(point.Id, locationBeforeDrag);
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 
 namespace TelsaDex.Util.ImageProcess
 {
@@ -49,7 +50,8 @@ namespace TelsaDex.Util.ImageProcess
 
         public static Image HorizontalFlip(this Image image)
         {
-            var result = new Bitmap(image);
+            // Under Mono a new Bitmap(image) copy ignores RotateFlip; a clone is flipped.
+            var result = (Image)image.Clone();
             result.RotateFlip(RotateFlipType.RotateNoneFlipX);
             return result;
         }
@@ -87,17 +89,48 @@ namespace TelsaDex.Util.ImageProcess
             });
         }
 
+        /// <summary>
+        /// Applies matrix to each pixel, clamping each channel to 0..255 (Mono's libgdiplus
+        /// wraps a channel that falls below 0, so the matrix isn't left to DrawImage).
+        /// </summary>
         private static Image Draw(Image image, ColorMatrix matrix)
         {
             var result = new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb);
             using (Graphics g = Graphics.FromImage(result))
-            using (var attributes = new ImageAttributes())
             {
-                attributes.SetColorMatrix(matrix);
                 g.DrawImage(image, new Rectangle(0, 0, image.Width, image.Height),
-                    0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
+                    0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
             }
+            BitmapData data = result.LockBits(new Rectangle(0, 0, result.Width, result.Height),
+                ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+            var bytes = new byte[data.Stride * data.Height];
+            Marshal.Copy(data.Scan0, bytes, 0, bytes.Length);
+            var m = new float[5, 4];
+            for (int row = 0; row < 5; row++)
+            {
+                for (int column = 0; column < 4; column++)
+                {
+                    m[row, column] = matrix[row, column];
+                }
+            }
+            // in memory a pixel is B, G, R, A; the matrix's rows and columns are R, G, B, A
+            for (int i = 0; i < bytes.Length; i += 4)
+            {
+                float r = bytes[i + 2] / 255f, g = bytes[i + 1] / 255f, b = bytes[i] / 255f, a = bytes[i + 3] / 255f;
+                bytes[i + 2] = Clamp(r * m[0, 0] + g * m[1, 0] + b * m[2, 0] + a * m[3, 0] + m[4, 0]);
+                bytes[i + 1] = Clamp(r * m[0, 1] + g * m[1, 1] + b * m[2, 1] + a * m[3, 1] + m[4, 1]);
+                bytes[i] = Clamp(r * m[0, 2] + g * m[1, 2] + b * m[2, 2] + a * m[3, 2] + m[4, 2]);
+                bytes[i + 3] = Clamp(r * m[0, 3] + g * m[1, 3] + b * m[2, 3] + a * m[3, 3] + m[4, 3]);
+            }
+            Marshal.Copy(bytes, 0, data.Scan0, bytes.Length);
+            result.UnlockBits(data);
             return result;
+        }
+
+        private static byte Clamp(float value)
+        {
+            int level = (int)(value * 255 + 0.5f);
+            return (byte)(level < 0 ? 0 : level > 255 ? 255 : level);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace TelsaDex.AOP.Logging
             var file = new FileTarget("file")
             {
                 FileName = PathHelper.GetAppPath("TelsaDex.log"),
-                Layout = "${longdate} ${level:uppercase=true} ${logger} ${message} ${exception:format=tostring}"
+                Layout = "${longdate} ${level:uppercase=true} ${logger} ${message} ${exception:format=source,data,tostring}"
             };
             config.AddRule(LogLevel.Info, LogLevel.Fatal, file);
             return new LogFactory(config);

@@ -49,10 +49,16 @@ namespace TelsaDex.Tests
             typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { System.EventArgs.Empty });
         }
 
+        /// <summary>
+        /// Turns the wheel with the cursor over a picture. Mono gives the wheel to the form (by
+        /// way of the control with the focus), never to a picture, with a place of its own.
+        /// </summary>
         private static void Wheel(Form form, int picture, int delta)
         {
+            var box = MainWindow.FindAll<PictureBox>(form).ElementAt(picture);
+            Cursor.Position = box.PointToScreen(new Point(box.Width / 2, box.Height / 2));
             typeof(Control).GetMethod("OnMouseWheel", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(MainWindow.FindAll<PictureBox>(form).ElementAt(picture), new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 10, delta) });
+                .Invoke(form, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 10, delta) });
         }
 
         /// <summary>

@@ -153,7 +153,7 @@ namespace TelsaDex.Tests
         }
 
         /// <summary>
-        /// A plain grey head X-ray stand-in, 800 by 600 pixels.
+        /// A plain grey head X-ray stand-in, 800 by 600 pixels, with a white mark on its left only.
         /// </summary>
         public static string NewImage()
         {
@@ -163,6 +163,7 @@ namespace TelsaDex.Tests
             {
                 g.Clear(Color.DimGray);
                 g.FillEllipse(Brushes.LightGray, 200, 100, 400, 400);
+                g.FillRectangle(Brushes.White, 80, 280, 40, 40);
                 image.Save(file, ImageFormat.Png);
             }
             return file;

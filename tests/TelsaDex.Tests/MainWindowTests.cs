@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using CyreTro;
+using Microsoft.Practices.Unity;
 using TelsaDex.Model;
 using TelsaDex.View.WinForm;
 using TelsaDex.ViewModel;
@@ -121,6 +122,18 @@ namespace TelsaDex.Tests
             window.Press(window.Form.ImageOperArea, "重做");
             Assert.Equal(4, window.Context.CurProject.Points.Count);
             Assert.Equal("ANS", window.Landmarks().Item2);
+
+            // Undoing and redoing a drag recalculates the results.
+            window.PlaceAll(3);
+            window.Press(window.Form.ImageOperArea, "移动点");
+            string before = window.ResultRows().Single(r => r[0] == "SNA")[2];
+            window.Drag(window.ToCanvas(window.LocationOf("A")), window.ToCanvas(new Point(500, 300)));
+            string dragged = window.ResultRows().Single(r => r[0] == "SNA")[2];
+            Assert.NotEqual(before, dragged);
+            window.Press(window.Form.ImageOperArea, "撤销");
+            Assert.Equal(before, window.ResultRows().Single(r => r[0] == "SNA")[2]);
+            window.Press(window.Form.ImageOperArea, "重做");
+            Assert.Equal(dragged, window.ResultRows().Single(r => r[0] == "SNA")[2]);
         }
 
         [Fact]
@@ -177,6 +190,17 @@ namespace TelsaDex.Tests
         }
 
         [Fact]
+        public void AFailedCallIsLoggedWithItsMethodAndArguments()
+        {
+            string broken = Path.Combine(MainWindow.Folder, "broken.png");
+            File.WriteAllText(broken, "not an image");
+            var context = MainWindow.Container.Resolve<IContext>();
+            Assert.ThrowsAny<System.Exception>(() => context.ImportImage(broken));
+            string line = File.ReadAllLines(TelsaDex.Util.PathHelper.GetAppPath("TelsaDex.log")).Single(r => r.Contains(broken));
+            Assert.Contains("TelsaDex.Model.IContext.ImportImage", line);
+        }
+
+        [Fact]
         public void OutlinesAndTheirPointsAreShown()
         {
             window.NewProject();
@@ -196,7 +220,12 @@ namespace TelsaDex.Tests
             window.NewProject();
             Point centre = window.ToCanvas(new Point(400, 300));
             Color plain = window.Pixel(centre);
+            Point mark = window.ToCanvas(new Point(100, 300)), mirror = window.ToCanvas(new Point(700, 300));
+            Color white = window.Pixel(mark), grey = window.Pixel(mirror);
+            Assert.NotEqual(white, grey);
 
+            window.Slide(0, -150);
+            Assert.True(window.Pixel(mirror).R < grey.R);
             window.Slide(0, 100);
             Assert.True(window.Pixel(centre).R > plain.R);
             window.Slide(1, 50);
@@ -207,12 +236,10 @@ namespace TelsaDex.Tests
 
             window.Press(window.Form.ImageOperArea, "还原");
             Assert.Equal(plain, window.Pixel(centre));
-            Point left = window.ToCanvas(new Point(100, 300));
-            Color outside = window.Pixel(left);
             window.Press(window.Form.ImageOperArea, "翻转");
             Assert.True(Ui.Get(() => window.Controller.IsHorizontalFlip));
-            Point mirrored = window.ToCanvas(new Point(100, 300));
-            Assert.Equal(outside, window.Pixel(mirrored));
+            Assert.Equal(white, window.Pixel(window.ToCanvas(new Point(100, 300))));
+            Assert.Equal(grey, window.Pixel(mark));
             window.Press(window.Form.ImageOperArea, "还原");
             Assert.False(Ui.Get(() => window.Controller.IsHorizontalFlip));
         }
