@@ -46,7 +46,8 @@ namespace TelsaDex.ClientUpgrade.Common
             {
                 DirectoryInfo info = new DirectoryInfo(this.srcDir);
                 this.fileTotalCount =
-                    info.EnumerateFiles("*.*", SearchOption.AllDirectories).Count();
+                    info.EnumerateFiles("*.*", SearchOption.AllDirectories).Count(f => excludedItems == null ||
+                        !f.FullName.Substring(info.FullName.Length).Split(Path.DirectorySeparatorChar).Any(excludedItems.Contains));
                 DirectoryCopy(this.srcDir, destDir, true, true, this.FileCopiedSubscriber, excludedItems,ref cancelled);
                 string taskResult = this.cancelled ? this.Name + "已放弃" : this.Name + "完成";
                 TaskCompleted?.Invoke(this, new TaskCompletedEventArgs(null, this.cancelled, this, taskResult));

@@ -76,23 +76,35 @@ namespace TelsaDex.ClientUpgrade.Common
 
             using (MemoryStream stream = new MemoryStream(e.Result))
             {
-                var downloadDir = Directory.GetParent(packageFilePath);
-                if (!downloadDir.Exists)
+                bool verified;
+                try
                 {
-                    downloadDir.Create();
-                }
+                    var downloadDir = Directory.GetParent(packageFilePath);
+                    if (!downloadDir.Exists)
+                    {
+                        downloadDir.Create();
+                    }
 
-                if (File.Exists(packageFilePath))
-                {
-                    File.Delete(packageFilePath);
-                }
+                    if (File.Exists(packageFilePath))
+                    {
+                        File.Delete(packageFilePath);
+                    }
                 
-                using (FileStream fs = new FileStream(packageFilePath, FileMode.Create, FileAccess.Write))
+                    using (FileStream fs = new FileStream(packageFilePath, FileMode.Create, FileAccess.Write))
+                    {
+                        stream.WriteTo(fs);
+                    }
+
+                    verified = VerifyMD5();
+                }
+                catch (Exception ex)
                 {
-                    stream.WriteTo(fs);
+                    this.TaskCompleted?.Invoke(this,
+                        new TaskCompletedEventArgs(ex, true, this, this.Name + "发生错误"));
+                    return;
                 }
 
-                if (VerifyMD5())
+                if (verified)
                 {
                     this.TaskCompleted?.Invoke(this, new TaskCompletedEventArgs(null, false,
                         this,
@@ -130,8 +142,11 @@ namespace TelsaDex.ClientUpgrade.Common
             {
                 using (FileStream file = new FileStream(fileName, FileMode.Open))
                 {
-                    MD5 md5 = new MD5CryptoServiceProvider();
-                    byte[] retVal = md5.ComputeHash(file);
+                    byte[] retVal;
+                    using (MD5 md5 = new MD5CryptoServiceProvider())
+                    {
+                        retVal = md5.ComputeHash(file);
+                    }
                     StringBuilder builder = new StringBuilder();
                     for (int i = 0; i < retVal.Length; i++)
                     {

@@ -49,11 +49,18 @@ namespace TelsaDex.ClientUpgrade.Common
 
         public void StartAsync()
         {
-            if (Directory.Exists(this.destinationDirectoryName))
+            try
             {
-                Directory.Delete(this.destinationDirectoryName, true);
+                if (Directory.Exists(this.destinationDirectoryName))
+                {
+                    Directory.Delete(this.destinationDirectoryName, true);
+                }
+                ZipFileExtensions.ExtractToDirectory(this.sourceArchiveFileName, this.destinationDirectoryName, this.progress, ref this.cancel);
             }
-            ZipFileExtensions.ExtractToDirectory(this.sourceArchiveFileName, this.destinationDirectoryName, this.progress, ref this.cancel);
+            catch (Exception ex)
+            {
+                TaskCompleted?.Invoke(this, new TaskCompletedEventArgs(ex, true, this, this.Name + "发生错误"));
+            }
         }
 
         private void Progress_ProgressChanged(object sender, CephProgressChangedEventArgs e)

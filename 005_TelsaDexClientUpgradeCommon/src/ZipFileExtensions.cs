@@ -49,7 +49,8 @@ namespace TelsaDex.ClientUpgrade.Common
                 progressProcessed++;
                 string fullPath = Path.GetFullPath(Path.Combine(fullDestDirPath, entry.FullName));
 
-                if (!fullPath.StartsWith(fullDestDirPath, StringComparison.OrdinalIgnoreCase))
+                if (!fullPath.StartsWith(fullDestDirPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar,
+                        StringComparison.OrdinalIgnoreCase))
                     throw new IOException("File is extracting to outside of the folder specified.");
 
                 if (Path.GetFileName(fullPath).Length == 0)

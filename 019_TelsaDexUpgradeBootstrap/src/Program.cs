@@ -34,8 +34,7 @@ namespace TelsaDex.ClientUpgrade.Bootstrap
                 return 1;
             }
 
-            // A task that throws (ExtractPackageTask on a damaged zip) ends this process before the
-            // program's files are touched: the program is then started as it is.
+            // A task that throws ends this process: the program is then started as it is.
             AppDomain.CurrentDomain.UnhandledException += (s, e) => StartProgram(target);
             var manager = new BootstrapUpgradeManager(target, UpgradeServiceUrl(target));
             // Before any control exists: the extraction's progress (a Progress<T>) then arrives on

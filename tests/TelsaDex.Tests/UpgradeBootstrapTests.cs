@@ -102,6 +102,25 @@ namespace TelsaDex.Tests
             Assert.False(Directory.Exists(Path.Combine(root, "app.upgrade", "Backup-1.0.0")));
         }
 
+        /// <summary>A package that can't be saved, or that is no zip, ends the upgrade with its error.</summary>
+        [Fact]
+        public void PackageThatCantBeSavedOrExtractedEndsTheUpgradeWithItsError()
+        {
+            // A file where the package's folder goes.
+            Directory.CreateDirectory(Path.Combine(root, "app.upgrade"));
+            File.WriteAllText(Path.Combine(root, "app.upgrade", "Package"), "a file");
+            UpgradeCompletedEventArgs result = Run(MD5Of(packagePath));
+            Assert.True(result.Cancelled);
+            Assert.IsAssignableFrom<IOException>(result.Error);
+
+            File.Delete(Path.Combine(root, "app.upgrade", "Package"));
+            File.WriteAllText(packagePath, "damaged");
+            result = Run(MD5Of(packagePath));
+            Assert.True(result.Cancelled);
+            Assert.IsType<InvalidDataException>(result.Error);
+            Assert.Equal("old", App("TelsaDex.exe"));
+        }
+
         /// <summary>The copy fails after the program's files were replaced: the backup is put back.</summary>
         [Fact]
         public void FailedCopyPutsTheBackupBack()
