@@ -616,14 +616,11 @@ namespace TelsaDex.BLL
             this.beMatchedPnts[0] = new PointF((float)(this.sndImg.Width - 1 - this.beMatchedPnts[0].X), this.beMatchedPnts[0].Y);
             this.beMatchedPnts[1] = new PointF((float)(this.sndImg.Width - 1 - this.beMatchedPnts[1].X), this.beMatchedPnts[1].Y);
 
-            // The second panel keeps the unflipped points, matching sndImgForProject, while
-            // sndCephPnts gets the mirrored ones used for the overlay.
-            this.sndCephPntsForProject.Clear();
-
+            // The second panel keeps the points as placed (sndCephPntsForProject, neither scaled nor
+            // flipped), matching sndImgForProject, while sndCephPnts gets the mirrored ones used
+            // for the overlay.
             for (int tmp = 0; tmp < this.sndCephPnts.Count; tmp++)
             {
-                this.sndCephPntsForProject.Add(this.sndCephPnts[tmp]);
-
                 CephPointInfo sndPnt = new CephPointInfo(
                     new Point((sndImg.Width - 1 - this.sndCephPnts[tmp].Location.X), this.sndCephPnts[tmp].Location.Y),
                     this.sndCephPnts[tmp].Text,
@@ -659,7 +656,8 @@ namespace TelsaDex.BLL
                     g.DrawImage(this.sndImg, 0, 0, backgroundImage.Width, backgroundImage.Height);
                 }
 
-                this.sndImg = new Bitmap(backgroundImage);
+                // The replaced image stays: it is the second panel's sndImgForProject.
+                this.sndImg = backgroundImage;
             }
             else
             {
@@ -673,7 +671,8 @@ namespace TelsaDex.BLL
                     g.DrawImage(this.fstImg, 0, 0, backgroundImage.Width, backgroundImage.Height);
                 }
 
-                this.fstImg = new Bitmap(backgroundImage);
+                this.fstImg.Dispose();
+                this.fstImg = backgroundImage;
             }
         }
 
@@ -706,9 +705,10 @@ namespace TelsaDex.BLL
                         {
                             g.DrawImage(fstImage, 0, 0, big.Width, big.Height);
 
-                            // The warped image returned here is not disposed inside this method.
-                            Image affineImage = ImageAffineTransform.Affine(imageSize, image, bigPnts, smallPnts);
-                            g.DrawImage(affineImage, 0, 0, affineImage.Width, affineImage.Height);
+                            using (Image affineImage = ImageAffineTransform.Affine(imageSize, image, bigPnts, smallPnts))
+                            {
+                                g.DrawImage(affineImage, 0, 0, affineImage.Width, affineImage.Height);
+                            }
                         }
 
 
@@ -725,8 +725,10 @@ namespace TelsaDex.BLL
                         {
                             g.DrawImage(sndImage, 0, 0, big.Width, big.Height);
 
-                            Image affineImage = ImageAffineTransform.Affine(imageSize, image, bigPnts, smallPnts);
-                            g.DrawImage(affineImage, 0, 0, affineImage.Width, affineImage.Height);
+                            using (Image affineImage = ImageAffineTransform.Affine(imageSize, image, bigPnts, smallPnts))
+                            {
+                                g.DrawImage(affineImage, 0, 0, affineImage.Width, affineImage.Height);
+                            }
                         }
 
 

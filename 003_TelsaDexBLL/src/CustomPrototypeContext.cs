@@ -49,8 +49,7 @@ namespace TelsaDex.BLL
 
         public Tuple<bool, string> IsValidSetting(IList<IRelationshipMetaSummary> selectedItem)
         {
-            // Checks the stored selection, not the selectedItem argument passed in.
-            if (this.selectedItems.Count > 0)
+            if (selectedItem.Count > 0)
             {
                 return new Tuple<bool, string>(true, string.Empty);
             }

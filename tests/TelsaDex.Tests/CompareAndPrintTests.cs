@@ -156,17 +156,9 @@ namespace TelsaDex.Tests
         [Fact]
         public void TheOverlayAlignsSAndNAndIsAdjustedAndPrinted()
         {
-            window.Import(MainWindow.MarkedImage(new Point(400, 300)), "10");
-            window.Drag(window.ToCanvas(new Point(700, 100)), window.ToCanvas(new Point(700, 200)));
-            window.Click(window.ToCanvas(new Point(250, 200)));
-            window.Click(window.ToCanvas(new Point(500, 170)));
-            string patient = window.SaveToNewPatient("定位前");
+            string patient = window.SaveSAndN("定位前", new Point(400, 300), 100, new Point(250, 200), new Point(500, 170));
             // The second image and its S and N lie 30 pixels right and 20 down.
-            window.Import(MainWindow.MarkedImage(new Point(430, 320)), "10");
-            window.Drag(window.ToCanvas(new Point(700, 100)), window.ToCanvas(new Point(700, 200)));
-            window.Click(window.ToCanvas(new Point(280, 220)));
-            window.Click(window.ToCanvas(new Point(530, 190)));
-            window.Menu("保存", () => MainWindow.AnswerSave("定位后", "搜索病人", () => MainWindow.AnswerSearch(patient, string.Empty, patient)));
+            window.SaveSAndN("定位后", new Point(430, 320), 100, new Point(280, 220), new Point(530, 190), patient);
             window.Menu("搜索", () => MainWindow.AnswerSearch(patient, string.Empty, "定位前"));
             window.CompareWith("定位后");
             var before = MainWindow.Printed();
@@ -207,6 +199,32 @@ namespace TelsaDex.Tests
             Assert.True(contrastChanged);
             Assert.True(opacityChanged);
             Assert.NotNull(MainWindow.WaitForPrinted(before));
+        }
+
+        /// <summary>
+        /// A second project with half the first's pixels per millimetre, facing the other way, is
+        /// scaled and mirrored for the overlay; its own panel still shows it as it was placed.
+        /// </summary>
+        [Fact]
+        public void TheSecondPanelShowsItsPointsAsPlacedWhenTheOverlayScalesAndMirrorsIt()
+        {
+            string patient = window.SaveSAndN("朝右", new Point(400, 300), 100, new Point(250, 200), new Point(500, 170));
+            window.SaveSAndN("朝左", new Point(400, 300), 50, new Point(350, 200), new Point(100, 170), patient);
+            window.Menu("搜索", () => MainWindow.AnswerSearch(patient, string.Empty, "朝右"));
+            window.CompareWith("朝左");
+            Color s = Color.Empty;
+            window.Press(window.Form.PatientArea, "对比", () => Ui.Answer<DataCompareForm>(compare =>
+            {
+                Ui.Answer<ImageFusionForm>(form =>
+                {
+                    s = Picture(form, 1).GetPixel(350, 200);
+                    form.Close();
+                });
+                MainWindow.Push(compare, "图像融合");
+                compare.Close();
+            }));
+
+            Assert.Equal(Color.Red.ToArgb(), s.ToArgb());
         }
     }
 }

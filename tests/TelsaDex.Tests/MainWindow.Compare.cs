@@ -32,6 +32,24 @@ namespace TelsaDex.Tests
         }
 
         /// <summary>
+        /// A marked image with a 10 mm ruler over rulerPixels downwards from (700, 100), and its S
+        /// and N, saved to a new patient or to the patient given.
+        /// </summary>
+        public string SaveSAndN(string name, Point mark, int rulerPixels, Point s, Point n, string patient = null)
+        {
+            Import(MarkedImage(mark), "10");
+            Drag(ToCanvas(new Point(700, 100)), ToCanvas(new Point(700, 100 + rulerPixels)));
+            Click(ToCanvas(s));
+            Click(ToCanvas(n));
+            if (patient == null)
+            {
+                return SaveToNewPatient(name);
+            }
+            Menu("保存", () => AnswerSave(name, "搜索病人", () => AnswerSearch(patient, string.Empty, patient)));
+            return patient;
+        }
+
+        /// <summary>
         /// Chooses the project to compare with in the patient pane.
         /// </summary>
         public void CompareWith(string name)
