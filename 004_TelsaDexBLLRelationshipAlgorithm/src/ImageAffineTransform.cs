@@ -26,6 +26,8 @@ namespace TelsaDex.BLL.RelationshipAlgorithm
             using (Graphics g = Graphics.FromImage(resultImg))
             {
                 g.Transform = affine;
+                // The setter copies the matrix.
+                affine.Dispose();
                 g.DrawImage(beMatchedImg, 0, 0, beMatchedImg.Width, beMatchedImg.Height);
             }
 
