@@ -84,7 +84,7 @@ namespace TelsaDex.DAL_SQLite
 
         TelphoneType IPatient.TelType { get => (TelphoneType)TelType; set => TelType = value; }
 
-        Sex IPatient.Sex { get => (Sex)this.Sex; set => this.Sex = value; }
+        Sex IPatient.Sex { get => this.Sex.GetValueOrDefault(); set => this.Sex = value; }
 
         #endregion
 

@@ -46,9 +46,8 @@ namespace TelsaDex.DAL_SQLite
         /// </summary>
         private void ModifyQutityIdValue()
         {
-            // Nothing is swapped until both coordinates exist, since oriX or oriY would still be
-            // null.
-            if (Quantities.Count < 2) return;
+            // Nothing is swapped until both coordinates have been assigned here.
+            if (oriX == null || oriY == null) return;
 
             if (string.Compare(oriX.Id, oriY.Id) > 0)
             {

@@ -14,7 +14,7 @@ namespace TelsaDex.DAL_SQLite
     public class RelationshipMeta : IRelationshipMeta, IRelationshipMetaSummary
     {
         /// <summary>
-        /// Model-facing list kept in step with PointMetas; a Reset is not passed on to the database
+        /// Model-facing list kept in step with PointMetas; a Reset (Clear) clears the database
         /// collection.
         /// </summary>
         public IList<IPointMeta> Points
@@ -33,6 +33,7 @@ namespace TelsaDex.DAL_SQLite
                                 foreach (var r in arg.NewItems) { PointMetas.Add(r as PointMeta); }
                                 break;
                             case NotifyCollectionChangedAction.Reset:
+                                PointMetas.Clear();
                                 break;
                             case NotifyCollectionChangedAction.Remove:
                                 foreach (var cs in arg.OldItems) { PointMetas.Remove(cs as PointMeta); }
@@ -76,6 +77,7 @@ namespace TelsaDex.DAL_SQLite
                                 foreach (var r in arg.NewItems) { CephPrototypes.Add(r as CephPrototype); }
                                 break;
                             case NotifyCollectionChangedAction.Reset:
+                                CephPrototypes.Clear();
                                 break;
                             case NotifyCollectionChangedAction.Remove:
                                 foreach (var cs in arg.OldItems) { CephPrototypes.Remove(cs as CephPrototype); }

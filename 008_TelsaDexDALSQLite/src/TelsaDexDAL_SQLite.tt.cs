@@ -63,8 +63,8 @@ namespace TelsaDex.DAL_SQLite
 
         /// <summary>
         /// Re-encodes the image in its own raw format. Jpeg, Png and Bmp are separate checks. Gif,
-        /// Icon and MemoryBmp form one else-if chain. An image in any other format writes nothing
-        /// and returns an empty array.
+        /// Icon and MemoryBmp form one else-if chain, which ends with any other format (Tiff, say)
+        /// saved as itself.
         /// </summary>
         private byte[] ImageToByteArray(Image image)
         {
@@ -95,6 +95,10 @@ namespace TelsaDex.DAL_SQLite
                 {
                     image.Save(ms, ImageFormat.Bmp);
                 }
+                else if (!format.Equals(ImageFormat.Jpeg) && !format.Equals(ImageFormat.Png) && !format.Equals(ImageFormat.Bmp))
+                {
+                    image.Save(ms, format);
+                }
                 Byte[] bArray = new byte[ms.Length];
                 // The stream must be rewound before copying, because saving left its position at
                 // the end.
@@ -115,10 +119,8 @@ namespace TelsaDex.DAL_SQLite
         {
             if (image == null)
             {
-                using (MemoryStream ms = new MemoryStream(buffer))
-                {
-                    image = System.Drawing.Image.FromStream(ms);
-                }
+                // The stream stays open: the image reads from it as long as it lives.
+                image = System.Drawing.Image.FromStream(new MemoryStream(buffer));
             }
             return image;
         }
@@ -261,6 +263,9 @@ namespace TelsaDex.DAL_SQLite
             dbContext.ConversionFactors.RemoveRange(cfs);
             dbContext.Dimensions.RemoveRange(dims);
             dbContext.Offsets.RemoveRange(offs);
+            dbContext.Units.RemoveRange(units);
+            dbContext.UReals.RemoveRange(reals);
+            dbContext.Quantities.RemoveRange(qs);
             // The physical point and the ceph point itself are marked last, after the unit parts
             // hanging off their quantities.
             dbContext.Physical2DPoint.Remove(physicalPoint);

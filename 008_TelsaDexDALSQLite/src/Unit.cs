@@ -15,7 +15,7 @@ namespace TelsaDex.DAL_SQLite
         private static Dictionary<double, string>
             conversionSymbols = new Dictionary<double, string>()
             {
-                { 0.00001, "μ" },
+                { 0.000001, "μ" },
                 { 0.001, "m" },
                 { 0.01, "c" },
                 { 0.1, "d" },
@@ -117,17 +117,18 @@ namespace TelsaDex.DAL_SQLite
         }
 
         /// <summary>
-        /// The first nonzero of slot 1, slot 8, slot 9, checked in that order, picks the name;
-        /// empty when none applies.
+        /// A negative slot 1 with a positive slot 8 is a per-length name; otherwise the first
+        /// nonzero of slot 1, slot 8, slot 9, checked in that order, picks the name; empty when
+        /// none applies.
         /// </summary>
         public string Name
         {
             get
             {
+                if (Dimension.Value1 < 0 && Dimension.Value8 > 0) return "单位长度点数";
                 if (Dimension.Value1 != 0) return "长度";
                 if (Dimension.Value8 != 0) return "角度";
                 if (Dimension.Value9 != 0) return "点";
-                if (Dimension.Value1 < 0 && Dimension.Value8 > 0) return "单位长度点数";
                 return string.Empty;
             }
         }
