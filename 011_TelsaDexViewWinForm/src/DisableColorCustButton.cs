@@ -41,23 +41,23 @@ namespace TelsaDex.View.WinForm
             {
                 using (Brush wbr = new SolidBrush(Color.White))
                 {
-                    // Paint works on the clip rectangle, not the whole client area, so a partial
-                    // repaint draws the border and text relative to the invalidated region only.
-                    Rectangle temp = pevent.ClipRectangle;
+                    // Paint works on the whole client area, so a partial repaint draws the border
+                    // and text where a full one does.
+                    Rectangle temp = ClientRectangle;
 
                     // A focused button keeps a 2-pixel white border and an unfocused one keeps 1
-                    // pixel. For example, a 100x30 clip gives a background of (1,1,98,28)
+                    // pixel. For example, a 100x30 button gives a background of (1,1,98,28)
                     // unfocused and (2,2,96,26) focused.
                     if (Focused)
                     {
-                        temp = ChangeRectangle(pevent.ClipRectangle, -2, -2);
+                        temp = ChangeRectangle(ClientRectangle, -2, -2);
                     }
                     else
                     {
-                        temp = ChangeRectangle(pevent.ClipRectangle, -1, -1);
+                        temp = ChangeRectangle(ClientRectangle, -1, -1);
                     }
                     //先绘制白底再绘制一个小点的保留白边
-                    pevent.Graphics.FillRectangle(wbr, pevent.ClipRectangle);
+                    pevent.Graphics.FillRectangle(wbr, ClientRectangle);
                     // This must follow the white fill. Drawing the smaller background over it is
                     // what leaves the white edge visible.
                     pevent.Graphics.FillRectangle(bbr, temp);
@@ -72,12 +72,13 @@ namespace TelsaDex.View.WinForm
                     }
                     
                     // The text is pushed down by 3 pixels. The rectangle keeps its full height, so
-                    // its bottom edge lies outside the clip area.
+                    // its bottom edge lies outside the client area.
                     using (Brush fbr = new SolidBrush(ftemp))
+                    using (StringFormat format = TextAlignToFormat(TextAlign))
                     {
                         /* 画文字 */
-                        pevent.Graphics.DrawString(Text,Font,fbr,new Rectangle(pevent.ClipRectangle.X, pevent.ClipRectangle.Y+3, pevent.ClipRectangle.Width, pevent.ClipRectangle.Height),
-                        TextAlignToFormat(TextAlign));
+                        pevent.Graphics.DrawString(Text,Font,fbr,new Rectangle(ClientRectangle.X, ClientRectangle.Y+3, ClientRectangle.Width, ClientRectangle.Height),
+                        format);
                         
                     }
                 }
@@ -117,8 +118,8 @@ namespace TelsaDex.View.WinForm
         /* 文字对齐转换 */
         private StringFormat TextAlignToFormat(ContentAlignment align)
         {
-            // A new StringFormat is built on every paint call. Any alignment not listed leaves the
-            // default near/near alignment.
+            // A new StringFormat is built on every paint call, and disposed there. Any alignment
+            // not listed leaves the default near/near alignment.
             StringFormat sfmt = new StringFormat();
 
             switch (align)

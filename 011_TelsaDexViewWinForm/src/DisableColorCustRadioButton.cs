@@ -73,22 +73,22 @@ namespace TelsaDex.View.WinForm
                             trueBackColor = BackColor;
                         }                        
                     }
-                    Rectangle temp = pevent.ClipRectangle;
+                    Rectangle temp = ClientRectangle;
 
                     // This uses the same border rule as the button: 2 pixels of white when
-                    // focused, 1 otherwise. A 100x30 clip gives (2,2,96,26) focused and
+                    // focused, 1 otherwise. A 100x30 button gives (2,2,96,26) focused and
                     // (1,1,98,28) unfocused.
                     if (Focused)
                     {
-                        temp = ChangeRectangle(pevent.ClipRectangle, -2, -2);
+                        temp = ChangeRectangle(ClientRectangle, -2, -2);
                     }
                     else
                     {
-                        temp = ChangeRectangle(pevent.ClipRectangle, -1, -1);
+                        temp = ChangeRectangle(ClientRectangle, -1, -1);
                     }                    //先绘制白底再绘制一个小点的保留白边
                     // The white fill must come first. The smaller coloured rectangle drawn after
                     // it leaves the white border showing.
-                    pevent.Graphics.FillRectangle(wbr, pevent.ClipRectangle);
+                    pevent.Graphics.FillRectangle(wbr, ClientRectangle);
                     ((SolidBrush)bbr).Color = trueBackColor;
                     pevent.Graphics.FillRectangle(bbr, temp);
 
@@ -98,11 +98,12 @@ namespace TelsaDex.View.WinForm
                     }
 
                     using (Brush fbr = new SolidBrush(ftemp))
+                    using (StringFormat format = TextAlignToFormat(TextAlign))
                     {
                         // The check circle is never drawn, so the checked state shows only through
                         // the background colour. The text is offset down by 3 pixels.
-                        pevent.Graphics.DrawString(Text, Font, fbr, new Rectangle(pevent.ClipRectangle.X, pevent.ClipRectangle.Y + 3, pevent.ClipRectangle.Width, pevent.ClipRectangle.Height),
-                        TextAlignToFormat(TextAlign));
+                        pevent.Graphics.DrawString(Text, Font, fbr, new Rectangle(ClientRectangle.X, ClientRectangle.Y + 3, ClientRectangle.Width, ClientRectangle.Height),
+                        format);
                     }
                 }
             }

@@ -260,9 +260,9 @@ namespace TelsaDex.View.WinForm.Controls
             {
                 // Title
                 Graphics g = this.CreateGraphics();
-                string strTitle = msg.FeedbackTime.ToString("yyyy-MM-d hh:mm:ss");
+                string strTitle = msg.FeedbackTime.ToString("yyyy-MM-d HH:mm:ss");
                 if (msg.ReplyTime.HasValue)
-                    strTitle += " 已回复 " + msg.ReplyTime.Value.ToString("yyyy-MM-d hh:mm:ss");
+                    strTitle += " 已回复 " + msg.ReplyTime.Value.ToString("yyyy-MM-d HH:mm:ss");
                 else
                     strTitle += " 未回复";
                 Size titleSize = TextRenderer.MeasureText(g, strTitle, TitleFont);
@@ -382,6 +382,7 @@ namespace TelsaDex.View.WinForm.Controls
 
                     heightCnt += MSG_MARGIN.Height * 2;
                 }
+                g.Dispose();
                 showCnt++;
                 // On the first pass, with no scroll bar, measuring stops once the content is
                 // taller than the panel. That is enough to know a scroll bar is needed.
@@ -389,10 +390,10 @@ namespace TelsaDex.View.WinForm.Controls
                     break;
             }
 
-            // If the first pass stopped early, it adds a scroll bar and lays out again with the
-            // narrower width. On the second pass scrollBar is set, so the loop never breaks early
-            // and showCnt reaches feedbacks.Count. This means the re-layout happens at most once.
-            if (showCnt < feedbacks.Count)
+            // If the first pass found the content taller than the panel, it adds a scroll bar and
+            // lays out again with the narrower width. On the second pass scrollBar is set, so the
+            // loop never breaks early and the re-layout happens at most once.
+            if (scrollBar == null && heightCnt > Size.Height)
             {
                 DisposeScrollBar();
                 scrollBar = new VScrollBar();
