@@ -44,8 +44,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
                         primitive.Draw(graphic);
                     }
                 }
-                // The ruler is drawn whenever a mapper exists, whatever paintRuler says.
-                if (project.Mapper != null) {
+                if (paintRuler && project.Mapper != null) {
                     DrawRuler(graphic, project.Mapper.LengthByMillimetre, project.Mapper.BeginPoint, project.Mapper.EndPoint, mapper);
                 }
             }

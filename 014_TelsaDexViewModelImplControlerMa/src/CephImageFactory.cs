@@ -225,10 +225,8 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
             if (displayAttribute.CanvasSize.Width == 0 || displayAttribute.CanvasSize.Height == 0) {
                 return;
             }
-            // When preCanvasSize is still Size.Empty on the first call, the ratios divide by zero.
-            // The resulting infinite or NaN offset is then zeroed by the clamp whenever the image
-            // fits the canvas.
-            if (preCanvasSize != displayAttribute.CanvasSize) {
+            // On the first call preCanvasSize is still Size.Empty and there is no pan to carry over.
+            if (preCanvasSize != displayAttribute.CanvasSize && !preCanvasSize.IsEmpty) {
                 var widthRate = (double)displayAttribute.CanvasSize.Width / preCanvasSize.Width;
                 var heightRate = (double)displayAttribute.CanvasSize.Height / preCanvasSize.Height;
                 offset.X = (float)(offset.X * widthRate);

@@ -467,6 +467,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                     images.Save(filepath, ImageFormat.Jpeg);
                 }
             }
+            images.Dispose();
 
         }
 
@@ -768,8 +769,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             stateMachine.In(stateShowOutline).ExecuteOnEntry<CephFSMEventBase>(stateShowOutline.Entry).ExecuteOnExit<CephFSMEventBase>(stateShowOutline.Exit)
                 .On(MainControllerEvents.CancelSwitchOutlineDisplayState).Goto(statePointOperating);
 
-			// This state registers stateShowOutline's entry and exit handlers, not its own.
-			stateMachine.In(stateShowOutlinePoint).ExecuteOnEntry<CephFSMEventBase>(stateShowOutline.Entry).ExecuteOnExit<CephFSMEventBase>(stateShowOutline.Exit)
+			stateMachine.In(stateShowOutlinePoint).ExecuteOnEntry<CephFSMEventBase>(stateShowOutlinePoint.Entry).ExecuteOnExit<CephFSMEventBase>(stateShowOutlinePoint.Exit)
 				 .On(MainControllerEvents.CancelSwitchOutlinePointDisplayState).Goto(statePointOperating);
 
             //statePointHiding 

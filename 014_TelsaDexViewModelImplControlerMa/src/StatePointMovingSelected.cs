@@ -43,11 +43,10 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                 
             }
 
-            if (transitionEvent.Id == (int)CephEvents.KeyDown)
+            // With no point selected (a click away from every point) a key moves nothing.
+            if (transitionEvent.Id == (int)CephEvents.KeyDown && this.DisplayAttribute.CurSelectedPoint != null)
             {
                 var eventArgs = transitionEvent.Arguments[0] as CephKeyEventArgs;
-                // KeyDown assumes a point is selected; with none selected pt is null and this
-                // throws.
                 var pt = this.DisplayAttribute.CurSelectedPoint;
                 Point destPt = new Point((int)(pt.Location.X.Value.X), (int)(pt.Location.Y.Value.X));
                 var imageSize = Context.CurProject.Image.Image.Size;

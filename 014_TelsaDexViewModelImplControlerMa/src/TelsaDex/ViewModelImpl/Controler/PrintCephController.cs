@@ -227,9 +227,11 @@ namespace TelsaDex.ViewModelImpl.Controler
 
         protected virtual void DrawImage()
         {
-            Image img = GetCephImge();
-            // Fits the X-ray in a 500-wide by 600-high area at (60, 70), keeping its aspect ratio.
-            g.DrawImage(img, CountImageLocation(60, 70, 600, 500, img.Height, img.Width));
+            using (Image img = GetCephImge())
+            {
+                // Fits the X-ray in a 500-wide by 600-high area at (60, 70), keeping its aspect ratio.
+                g.DrawImage(img, CountImageLocation(60, 70, 600, 500, img.Height, img.Width));
+            }
         }
 
         /// <summary>
@@ -481,9 +483,7 @@ namespace TelsaDex.ViewModelImpl.Controler
                     {
                         temp = temp.Remove(temp.Length - 1);
                         result.Add(temp);
-                        // The remainder comes from Replace, which removes every occurrence of the
-                        // first part, not just the leading one.
-                        result.Add(str.Replace(temp, string.Empty));
+                        result.Add(str.Substring(temp.Length));
                         return result;
                     }
                 }
