@@ -53,6 +53,7 @@ namespace TelsaDex.View.Presenter
         private void SetDataFromModelToView()
         {
             view.SaveName = model.ProjectName;
+            view.Maker = model.MakerName;
             UpdatePatientInfo();
         }
 

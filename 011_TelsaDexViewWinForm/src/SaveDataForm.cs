@@ -37,7 +37,7 @@ namespace TelsaDex.View.WinForm
 
         public string SaveName { get { return saveName.Text; } set { saveName.Text = value; } }
 
-        public string Maker { get { return maker.Text; } }
+        public string Maker { get { return maker.Text; } set { maker.Text = value; } }
 
         public IPatient Patient
         {

@@ -10,7 +10,7 @@ namespace TelsaDex.ViewInterface
     {
         string SaveName { get; set; }
 
-        string Maker { get; }
+        string Maker { get; set; }
 
         IPatient Patient { set; }
 
