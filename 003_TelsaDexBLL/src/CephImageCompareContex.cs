@@ -371,7 +371,7 @@ namespace TelsaDex.BLL
 
         public IPatient PatientInfo
         {
-            get { return this.Context.CurPatient; }
+            get { return this.Context.GetPatientByProjectId(this.fstProject.Id); }
         }
 
         public Image PrintImage

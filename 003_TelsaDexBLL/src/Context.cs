@@ -757,7 +757,7 @@ namespace TelsaDex.BLL
         public void EditProjectName()
         {
             // The name and maker are changed on a separate copy of the project and committed
-            // there. The open project is then refreshed rather than edited directly.
+            // there. The open project then takes just these two, keeping its unsaved changes.
             using (IUnitOfWork newUnitOfWork = TelsaDexApp.GetMainContainer().Resolve<IUnitOfWork>())
             {
                 IPatient curPatient = newUnitOfWork.PatientRepository.FindById(this.curPatient.Id);//内存医患对象
@@ -774,7 +774,8 @@ namespace TelsaDex.BLL
                     newCurProject.Name = txCtx.ProjectName.Trim();
                     newUnitOfWork.Commit();
 
-                    this.unitOfWork.ProjectRepository.Refresh(this.curProject);
+                    this.curProject.Name = newCurProject.Name;
+                    this.curProject.CreateDoc = newCurProject.CreateDoc;
                     if (ProjectNameChanged != null)
                     {
                         ProjectNameChanged(this, EventArgs.Empty);
@@ -1498,6 +1499,7 @@ namespace TelsaDex.BLL
                     assistPnt.Location.X.Value.X = (newLocation.X - xValue) / zoomScale;
                     assistPnt.Location.Y.Value.X = (newLocation.Y - yValue) / zoomScale;
                     unitOfWork.AssistRepository.Update(assistPnt);
+                    this.docChanged = true;
                     // An assist point id is expected in one profile only, so the search stops at
                     // the first match.
                     return;

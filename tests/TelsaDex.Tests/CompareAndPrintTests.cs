@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.Practices.Unity;
 using TelsaDex.Model;
 using TelsaDex.View.WinForm;
 using Xunit;
@@ -199,6 +200,14 @@ namespace TelsaDex.Tests
             Assert.True(contrastChanged);
             Assert.True(opacityChanged);
             Assert.NotNull(MainWindow.WaitForPrinted(before));
+
+            // Compared (资料对比) while another patient is open, the overlay prints its own patient.
+            List<string> ids = Ui.Get(() => window.Context.CurPatient.Solutions.SelectMany(r => r.Projects).Select(r => r.Id).ToList());
+            window.NewProject();
+            window.SaveToNewPatient("他人");
+            var overlay = Ui.Get(() => MainWindow.Container.Resolve<ICephImageCompareContext>(new ParameterOverride("context", window.Context),
+                new ParameterOverride("firstProjectId", ids[0]), new ParameterOverride("secondProejctId", ids[1]), new ParameterOverride("mainView", window.Form)));
+            Assert.Equal(patient, ((IFusionPrintContext)overlay).PatientInfo.Name);
         }
 
         /// <summary>

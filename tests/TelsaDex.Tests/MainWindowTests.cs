@@ -282,6 +282,20 @@ namespace TelsaDex.Tests
             Assert.False(Closing(DialogResult.Cancel));
             Assert.Equal(2, window.Context.CurProject.Points.Count);
             Assert.True(Closing(DialogResult.No));
+
+            // A saved project whose outline point is dragged has changed too.
+            window.NewProject();
+            window.PlaceAll();
+            window.SaveToNewPatient("轮廓点");
+            window.Menu("轮廓");
+            window.Menu("保存");
+            Assert.True(Closing(DialogResult.Cancel));
+            Point outlinePoint = Ui.Get(() => Point.Round(window.Context.CurProject.Profiles.SelectMany(r => ViewModelImpl.Controler.Main.ProfilesGraphicsPrimitiveTransformercs
+                .CountProfilePointLoction(r, window.Context.CurProject.Mapper.Scale.Value.X / 2.95)).First(r => r.Item3 != "-1").Item1));
+            window.Drag(window.ToCanvas(outlinePoint), window.ToCanvas(new Point(outlinePoint.X + 10, outlinePoint.Y)));
+            Assert.False(Closing(DialogResult.Cancel));
+            Assert.True(Closing(DialogResult.No));
+            window.Menu("轮廓");
         }
 
         /// <summary>

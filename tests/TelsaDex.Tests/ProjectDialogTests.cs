@@ -140,6 +140,9 @@ namespace TelsaDex.Tests
         {
             window.NewProject();
             window.SaveToNewPatient("初诊");
+            // Landmarks and a stage chosen since the save stay through the rename, unsaved.
+            window.PlaceAll(2);
+            Ui.Run(() => window.Context.DentitionStage = DentitionStage.Primary);
             window.Hover();
             window.Menu("修改保存名称", () => Ui.Answer<EditDataForm>(form =>
             {
@@ -153,6 +156,10 @@ namespace TelsaDex.Tests
             Assert.Equal(new[] { "正畸前  " + Day }, window.PatientProjects());
             string id = window.Context.CurProject.Id;
             Assert.Equal(Tuple.Create("正畸前", "李医生"), MainWindow.Stored(u => Tuple.Create(u.ProjectRepository.FindById(id).Name, u.ProjectRepository.FindById(id).CreateDoc)));
+            Assert.Equal(2, window.Context.CurProject.Points.Count);
+            Assert.Equal(DentitionStage.Primary, window.Context.CurProject.Stage);
+            window.Menu("保存");
+            Assert.Equal(2, MainWindow.Stored(u => u.ProjectRepository.FindById(id).Points.Count));
         }
 
         [Fact]
