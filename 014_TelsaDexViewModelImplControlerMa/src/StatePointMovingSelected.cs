@@ -71,6 +71,13 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                 // point outside the visible area.
                 Point topLeftPoint = factory.CanvasToReal(new Point(0, 0));
                 Point bottomRightPoint = factory.CanvasToReal(new Point(DisplayAttribute.CanvasSize.Width, DisplayAttribute.CanvasSize.Height));
+                // On a flipped image the canvas's left edge is the image's right one.
+                if (topLeftPoint.X > bottomRightPoint.X)
+                {
+                    int right = topLeftPoint.X;
+                    topLeftPoint.X = bottomRightPoint.X;
+                    bottomRightPoint.X = right;
+                }
                 // Values below the top-left are set to the edge itself; values past the
                 // bottom-right are set to one pixel inside it.
                 destPt.X = destPt.X < topLeftPoint.X ? topLeftPoint.X : destPt.X > bottomRightPoint.X ? bottomRightPoint.X - 1 : destPt.X;

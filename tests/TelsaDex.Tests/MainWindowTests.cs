@@ -104,6 +104,10 @@ namespace TelsaDex.Tests
             window.Key(System.Windows.Forms.Keys.Down);
             window.Key(System.Windows.Forms.Keys.Left);
             Assert.Equal(new Point(dragged.X - 2, dragged.Y + 2), window.LocationOf("N"));
+            // On the flipped image too: the canvas's left edge is then the image's right.
+            window.Press(window.Form.ImageOperArea, "翻转");
+            window.Key(System.Windows.Forms.Keys.Left);
+            Assert.Equal(new Point(dragged.X - 4, dragged.Y + 2), window.LocationOf("N"));
         }
 
         [Fact]
