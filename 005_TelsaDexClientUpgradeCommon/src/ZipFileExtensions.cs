@@ -34,7 +34,10 @@ namespace TelsaDex.ClientUpgrade.Common
             if (source == null) throw new ArgumentNullException("source");
             if (destinationDirectoryName == null) throw new ArgumentNullException("destinationDirectoryName");
 
-            string fullDestDirPath = Directory.CreateDirectory(destinationDirectoryName).FullName;
+            // With its separator, so that a sibling folder whose name starts with this one's name
+            // fails the check below.
+            string fullDestDirPath = Directory.CreateDirectory(destinationDirectoryName).FullName
+                .TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             int progressProcessed = 0;
             foreach (ZipArchiveEntry entry in source.Entries)
             {
@@ -49,8 +52,7 @@ namespace TelsaDex.ClientUpgrade.Common
                 progressProcessed++;
                 string fullPath = Path.GetFullPath(Path.Combine(fullDestDirPath, entry.FullName));
 
-                if (!fullPath.StartsWith(fullDestDirPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar,
-                        StringComparison.OrdinalIgnoreCase))
+                if (!fullPath.StartsWith(fullDestDirPath, StringComparison.OrdinalIgnoreCase))
                     throw new IOException("File is extracting to outside of the folder specified.");
 
                 if (Path.GetFileName(fullPath).Length == 0)

@@ -255,7 +255,6 @@ namespace TelsaDex.View.WinForm.Controls
             // Bubble width is 70% of the space left beside the scroll bar. For example, a width of
             // 500 with a 17-pixel bar gives (int)(483 * 0.7) = 338.
             int msgWidth = (int)(maxWidth * MSG_WIDTH_RADIO);
-            int showCnt = 0;
             foreach (var msg in feedbacks)
             {
                 // Title
@@ -383,7 +382,6 @@ namespace TelsaDex.View.WinForm.Controls
                     heightCnt += MSG_MARGIN.Height * 2;
                 }
                 g.Dispose();
-                showCnt++;
                 // On the first pass, with no scroll bar, measuring stops once the content is
                 // taller than the panel. That is enough to know a scroll bar is needed.
                 if (scrollBar == null && heightCnt > Size.Height)
