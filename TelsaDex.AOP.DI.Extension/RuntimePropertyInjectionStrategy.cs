@@ -29,10 +29,9 @@ namespace TelsaDex.AOP.DI.Extension
             {
                 // Pre injection hands the value to the container as a property override for this
                 // build.
-                var overloads = new List<ResolverOverride>();
-                var propertyOverride = new PropertyOverride(injectionValue.Name, injectionValue.PropertyValue);
-                overloads.Add(propertyOverride);
-                context.AddResolverOverrides(overloads);
+                var overrides = new List<ResolverOverride>();
+                overrides.Add(new PropertyOverride(injectionValue.Name, injectionValue.PropertyValue));
+                context.AddResolverOverrides(overrides);
             }
         }
     }
