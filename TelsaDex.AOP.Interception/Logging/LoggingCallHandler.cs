@@ -27,22 +27,20 @@ namespace TelsaDex.AOP.Interception.Logging
                 //这样做是为了在写日志时能准确的判断是哪个类哪个方法发生了异常，
                 //此处在把更详细的异常信息放到Exception的Data属性中。
                 result.Exception.Source = input.MethodBase.DeclaringType.ToString ()+ "."+input.MethodBase.Name;
-                var ParameterInfos = input.MethodBase.GetParameters();
+                var parameterInfos = input.MethodBase.GetParameters();
                 // Arguments are added only when Data is empty, so data already attached by an
                 // inner handler or the thrower is kept as is.
                 if (result.Exception.Data.Count == 0)
                 {
-                    foreach (var item in ParameterInfos)
+                    foreach (var item in parameterInfos)
                     {
-                        string name = item.Name;
-                        object value= input.Arguments[item.Position];
                         // Data.Add throws on a duplicate key; the failure is swallowed so one bad
                         // entry cannot stop logging.
                         try
                         {
-                            result.Exception.Data.Add(name, value);
+                            result.Exception.Data.Add(item.Name, input.Arguments[item.Position]);
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             //有重复的可能，区分大小写所以报错
                         }
