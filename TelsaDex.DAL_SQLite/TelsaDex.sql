@@ -1,7 +1,7 @@
 -- TelsaDex database: schema and seed data. TelsaDex.exe runs this script once, when the database
 -- file of its connection string (TelsaDex.db beside the program) is missing
 -- (TelsaDex.DAL_SQLite.DatabaseCreator). Tables and columns are those of the EF6 model
--- (008_TelsaDexDALSQLite/Model/TelsaDexDB.*): one table per entity, named like it; Id columns are
+-- (TelsaDex.DAL_SQLite/Model/TelsaDexDB.*): one table per entity, named like it; Id columns are
 -- 32 upper-case hex digits; enums are stored as integers (DentitionStage: 0 Primary, 1 Permanent;
 -- CephArithmetic: 1 Angle, 2 Distance; Sex: 0 Male, 1 Female; TelphoneType: 0 Self, 1 Father,
 -- 2 Mother).
