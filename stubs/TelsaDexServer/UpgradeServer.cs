@@ -26,7 +26,7 @@ namespace TelsaDexServer
             [DataMember] public DateTime CreateDate { get; set; }
             [DataMember] public string Version { get; set; }
             [DataMember] public long Size { get; set; }
-            /// <summary>Lower-case hex, as 005 DownloadUpgradePackageTask checks it.</summary>
+            /// <summary>Lower-case hex, as DownloadUpgradePackageTask checks it.</summary>
             [DataMember] public string MD5 { get; set; }
         }
 
