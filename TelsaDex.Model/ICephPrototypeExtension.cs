@@ -17,10 +17,10 @@ namespace TelsaDex.Model
 
             // Sorting by Sequence fixes the row order; an empty Relationships list gives an empty
             // Items list.
-            foreach (var item in prototype.Relationships.OrderBy(r => r.Sequence))
+            foreach (var relationship in prototype.Relationships.OrderBy(r => r.Sequence))
             {
                 var newItem = new CephResultItem();
-                newItem.ItemMeta = item;
+                newItem.ItemMeta = relationship;
                 // Explicit nulls mark the item as not yet measured.
                 newItem.ActualValue = null;
                 newItem.Delta = null;
