@@ -109,7 +109,7 @@ namespace TelsaDex.Model.FSM
                 return false;
             }
 
-            if ((object)this == obj)
+            if (this == obj)
             {
                 return true;
             }

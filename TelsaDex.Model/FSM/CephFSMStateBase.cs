@@ -72,7 +72,7 @@ namespace TelsaDex.Model.FSM
             {
                 return false;
             }
-            if ((object)this == obj)
+            if (this == obj)
             {
                 return true;
             }
