@@ -69,7 +69,7 @@ namespace TelsaDex.View.Presenter
         {
             // The text is sent before the input is cleared; swapping the two lines would submit
             // empty text.
-            model.SubmitFeedback(view.FeedbackContext, view.Contact);
+            model.SubmitFeedback(view.FeedbackContent, view.Contact);
             view.ClearQuestion();
         }
 

@@ -38,7 +38,7 @@ namespace TelsaDex.View.WinForm
 
         public event EventHandler SubmitFeedback;
 
-        public string FeedbackContext { get { return question.Text; } }
+        public string FeedbackContent { get { return question.Text; } }
 
         public string Contact { get { return contact.Text; } }
 

@@ -5,13 +5,13 @@ using System.Collections.Generic;
 namespace TelsaDex.ViewInterface
 {
     /// <summary>
-    /// Lists earlier feedback and submits a new entry built from FeedbackContext and Contact.
+    /// Lists earlier feedback and submits a new entry built from FeedbackContent and Contact.
     /// </summary>
     public interface IFeedbackView : IView
     {
         event System.EventHandler SubmitFeedback;
 
-        string FeedbackContext { get; }
+        string FeedbackContent { get; }
 
         string Contact { get; }
 
