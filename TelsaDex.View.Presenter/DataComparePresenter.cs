@@ -191,8 +191,7 @@ namespace TelsaDex.View.Presenter
                 // gives them.
                 foreach (ICephProject project in model.ValidSecondProjects)
                 {
-                    Tuple<string, string> tuple = new Tuple<string, string>(project.Id, project.Name);
-                    items.Add(tuple);
+                    items.Add(new Tuple<string, string>(project.Id, project.Name));
                 }
             }
 
@@ -202,9 +201,8 @@ namespace TelsaDex.View.Presenter
             {
                 if (solution.Projects[0].Id == model.FirstProjectId)
                 {
-                    // The display name comes from the solution seen as ICephSolutionSummary, not
-                    // from the project; the cast throws if a solution does not implement it.
-                    view.FirstProjectName = ((ICephSolutionSummary)solution).Name;
+                    // The display name comes from the solution, not from the project.
+                    view.FirstProjectName = solution.Name;
                 }
             }
 
