@@ -205,8 +205,7 @@ namespace TelsaDex.View.Presenter
         /// </summary>
         private void Controller_ShowMessage(object sender, MessageEventArgs e)
         {
-            MessageResult r = this.mainView.ShowMessage(e.Text, e.Caption, e.Buttons, e.Icon, e.DefaultButton);
-            e.Result = r;
+            e.Result = this.mainView.ShowMessage(e.Text, e.Caption, e.Buttons, e.Icon, e.DefaultButton);
         }
 
         private void MainView_About(object sender, EventArgs e)
