@@ -64,11 +64,11 @@ namespace TelsaDex.View.Presenter
         /// </summary>
         private void View_OK(object sender, EventArgs e)
         {
-            var id = view.SelectedInfo;
-            if (id != null)
+            var ids = view.SelectedInfo;
+            if (ids != null)
             {
-                model.SelectedPatientId = id.Item1;
-                model.SelectedProjectId = id.Item2;
+                model.SelectedPatientId = ids.Item1;
+                model.SelectedProjectId = ids.Item2;
             }
         }
 
