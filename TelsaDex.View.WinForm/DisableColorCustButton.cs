@@ -43,37 +43,37 @@ namespace TelsaDex.View.WinForm
                 {
                     // Paint works on the whole client area, so a partial repaint draws the border
                     // and text where a full one does.
-                    Rectangle temp = ClientRectangle;
+                    Rectangle backRect = ClientRectangle;
 
                     // A focused button keeps a 2-pixel white border and an unfocused one keeps 1
                     // pixel. For example, a 100x30 button gives a background of (1,1,98,28)
                     // unfocused and (2,2,96,26) focused.
                     if (Focused)
                     {
-                        temp = ChangeRectangle(ClientRectangle, -2, -2);
+                        backRect = ChangeRectangle(ClientRectangle, -2, -2);
                     }
                     else
                     {
-                        temp = ChangeRectangle(ClientRectangle, -1, -1);
+                        backRect = ChangeRectangle(ClientRectangle, -1, -1);
                     }
                     //先绘制白底再绘制一个小点的保留白边
                     pevent.Graphics.FillRectangle(wbr, ClientRectangle);
                     // This must follow the white fill. Drawing the smaller background over it is
                     // what leaves the white edge visible.
-                    pevent.Graphics.FillRectangle(bbr, temp);
+                    pevent.Graphics.FillRectangle(bbr, backRect);
 
-                    Color ftemp = trueForeColor;
+                    Color textColor = trueForeColor;
 
                     // When disabled, the text colour depends only on DisableForeColor, even while
                     // the pressed colours are active.
                     if (!Enabled)
                     {
-                        ftemp = disableForeColor;
+                        textColor = disableForeColor;
                     }
                     
                     // The text is pushed down by 3 pixels. The rectangle keeps its full height, so
                     // its bottom edge lies outside the client area.
-                    using (Brush fbr = new SolidBrush(ftemp))
+                    using (Brush fbr = new SolidBrush(textColor))
                     using (StringFormat format = TextAlignToFormat(TextAlign))
                     {
                         /* 画文字 */

@@ -42,7 +42,7 @@ namespace TelsaDex.View.WinForm
             {
                 using (Brush wbr = new SolidBrush(Color.White))
                 {
-                    Color ftemp = ForeColor;  /* 单选按钮字体颜色 */
+                    Color textColor = ForeColor;  /* 单选按钮字体颜色 */
 
                     if (Enabled)
                     {
@@ -50,12 +50,12 @@ namespace TelsaDex.View.WinForm
                         // the same pair the button uses when pressed.
                         if (Checked)   /* 选中状态下字体颜色为白色 */
                         {
-                            ftemp = Color.White;
+                            textColor = Color.White;
                             trueBackColor = Color.FromArgb(139, 188, 220);
                         }
                         else
                         {
-                            ftemp = ForeColor;
+                            textColor = ForeColor;
                             trueBackColor = BackColor;
                         }
                     }
@@ -63,7 +63,7 @@ namespace TelsaDex.View.WinForm
                     {
                         // A disabled button always uses DisableForeColor for its text, checked or
                         // not. Only the background still shows the checked state.
-                        ftemp = disableForeColor;
+                        textColor = disableForeColor;
                         if (Checked)
                         {
                             trueBackColor = Color.FromArgb(139, 188, 220);
@@ -73,31 +73,31 @@ namespace TelsaDex.View.WinForm
                             trueBackColor = BackColor;
                         }                        
                     }
-                    Rectangle temp = ClientRectangle;
+                    Rectangle backRect = ClientRectangle;
 
                     // This uses the same border rule as the button: 2 pixels of white when
                     // focused, 1 otherwise. A 100x30 button gives (2,2,96,26) focused and
                     // (1,1,98,28) unfocused.
                     if (Focused)
                     {
-                        temp = ChangeRectangle(ClientRectangle, -2, -2);
+                        backRect = ChangeRectangle(ClientRectangle, -2, -2);
                     }
                     else
                     {
-                        temp = ChangeRectangle(ClientRectangle, -1, -1);
+                        backRect = ChangeRectangle(ClientRectangle, -1, -1);
                     }                    //先绘制白底再绘制一个小点的保留白边
                     // The white fill must come first. The smaller coloured rectangle drawn after
                     // it leaves the white border showing.
                     pevent.Graphics.FillRectangle(wbr, ClientRectangle);
                     ((SolidBrush)bbr).Color = trueBackColor;
-                    pevent.Graphics.FillRectangle(bbr, temp);
+                    pevent.Graphics.FillRectangle(bbr, backRect);
 
                     if (!Enabled)
                     {
-                        ftemp = disableForeColor;
+                        textColor = disableForeColor;
                     }
 
-                    using (Brush fbr = new SolidBrush(ftemp))
+                    using (Brush fbr = new SolidBrush(textColor))
                     using (StringFormat format = TextAlignToFormat(TextAlign))
                     {
                         // The check circle is never drawn, so the checked state shows only through
