@@ -24,27 +24,27 @@ namespace TelsaDex.BLL.RelationshipAlgorithm {
             // false.
             value = double.MinValue;
 
-            double SNA2NB, ANB2NB_ANS;
+            double abMp, ppFh;
 
-            if (!R_AB_MP(points, out SNA2NB) || !R_PP_FH(points, out ANB2NB_ANS)) {
+            if (!R_AB_MP(points, out abMp) || !R_PP_FH(points, out ppFh)) {
                 return false;
             }
 
-            value = SNA2NB + ANB2NB_ANS;
+            value = abMp + ppFh;
             return true;
         }
 
         protected bool R_APDI(IEnumerable<ICephPoint> points, out double value) {
             value = double.MinValue;
 
-            double SNA2NB, ANB2NB_ANS, ANS2NB_Pog;
+            double abNp, ppFh, npFh;
 
-            if (!R_AB_NP(points, out SNA2NB) || !R_PP_FH(points, out ANB2NB_ANS) ||
-                !R_NP_FH(points, out ANS2NB_Pog)) {
+            if (!R_AB_NP(points, out abNp) || !R_PP_FH(points, out ppFh) ||
+                !R_NP_FH(points, out npFh)) {
                 return false;
             }
 
-            value = SNA2NB + ANB2NB_ANS + ANS2NB_Pog;
+            value = abNp + ppFh + npFh;
             return true;
         }
 
@@ -54,21 +54,21 @@ namespace TelsaDex.BLL.RelationshipAlgorithm {
         protected bool R_EI(IEnumerable<ICephPoint> points, out double value) {
             value = double.MinValue;
 
-            double r_ODI, r_APDI, _1_1, ShangChunTuDu, XiaChunTuDu;
+            double r_ODI, r_APDI, _1_1, shangChunTuDu, xiaChunTuDu;
 
             // Every part must succeed, so any single missing landmark used by ODI, APDI, the
             // incisor angle or either lip line makes the whole index unavailable.
             if (!R_ODI(points, out r_ODI)
                 || !R_APDI(points, out r_APDI)
                 || !R_1_1(points, out _1_1)
-                || !R_ShangChunTuDu(points, out ShangChunTuDu)
-                || !R_XiaChunTuDu(points, out XiaChunTuDu)) {
+                || !R_ShangChunTuDu(points, out shangChunTuDu)
+                || !R_XiaChunTuDu(points, out xiaChunTuDu)) {
                 return false;
             }
 
             // For example, ODI 70, APDI 80, an interincisal angle of 125 and lip values 2 and 3
             // give 70 + 80 - (130-125)/5 - 5 = 144. The input values are unrounded here.
-            value = r_ODI + r_APDI - (130 - _1_1) / 5 - (ShangChunTuDu + XiaChunTuDu);
+            value = r_ODI + r_APDI - (130 - _1_1) / 5 - (shangChunTuDu + xiaChunTuDu);
             return true;
         }
 
@@ -429,7 +429,7 @@ namespace TelsaDex.BLL.RelationshipAlgorithm {
                     double v = Math.Round(tmp[r.Id], 1);
 
                     IQuantity qv;
-                    // SUB relationships are treated as lengths and divided by the image scale. All
+                    // Distance relationships are treated as lengths and divided by the image scale. All
                     // other operations are reported as angles in degrees without conversion.
                     if (r.Operation == CephArithmetic.Distance) {
                         if (project.Mapper != null) {
