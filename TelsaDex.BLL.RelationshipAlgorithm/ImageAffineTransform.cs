@@ -41,19 +41,19 @@ namespace TelsaDex.BLL.RelationshipAlgorithm
         /// </summary>
         public static PointF AffinePnts(List<PointF> basePnts, List<PointF> beMatchedPnts, PointF inputPnt)
         {
-            Matrix<float> resultMatrix = Matrix<float>.Build.Dense(3, 3);
-            resultMatrix[0, 0] = inputPnt.X;
-            resultMatrix[1, 0] = inputPnt.Y;
-            resultMatrix[2, 0] = 1;
-            resultMatrix[0, 1] = 0;
-            resultMatrix[1, 1] = 0;
-            resultMatrix[2, 1] = 1;
-            resultMatrix[0, 2] = 0;
-            resultMatrix[1, 2] = 0;
-            resultMatrix[2, 2] = 1;
+            Matrix<float> pointMatrix = Matrix<float>.Build.Dense(3, 3);
+            pointMatrix[0, 0] = inputPnt.X;
+            pointMatrix[1, 0] = inputPnt.Y;
+            pointMatrix[2, 0] = 1;
+            pointMatrix[0, 1] = 0;
+            pointMatrix[1, 1] = 0;
+            pointMatrix[2, 1] = 1;
+            pointMatrix[0, 2] = 0;
+            pointMatrix[1, 2] = 0;
+            pointMatrix[2, 2] = 1;
 
             Matrix<float> affineMatrix = GetAffineMatrix(basePnts, beMatchedPnts);
-            Matrix<float> resMatrix = affineMatrix * resultMatrix;
+            Matrix<float> resMatrix = affineMatrix * pointMatrix;
             return new PointF(resMatrix[0, 0], resMatrix[1, 0]);
         }
 
@@ -63,13 +63,13 @@ namespace TelsaDex.BLL.RelationshipAlgorithm
         /// </summary>
         private static Matrix<float> GetAffineMatrix(List<PointF> basePnts, List<PointF> beMatchedPnts)
         {
-            PointF srcPnt1 = basePnts[0];
-            PointF srcPnt2 = basePnts[1];
-            PointF dstPnt1 = beMatchedPnts[0];
-            PointF dstPnt2 = beMatchedPnts[1];
-            PointF srcBgn = new PointF(dstPnt1.X, dstPnt1.Y);
-            PointF srcEnd = new PointF(dstPnt2.X, dstPnt2.Y);
-            PointF dstBgn = srcPnt1;
+            PointF basePnt1 = basePnts[0];
+            PointF basePnt2 = basePnts[1];
+            PointF matchedPnt1 = beMatchedPnts[0];
+            PointF matchedPnt2 = beMatchedPnts[1];
+            PointF srcBgn = new PointF(matchedPnt1.X, matchedPnt1.Y);
+            PointF srcEnd = new PointF(matchedPnt2.X, matchedPnt2.Y);
+            PointF dstBgn = basePnt1;
             PointF dstEnd = srcBgn;
             // This shift moves the first matched point onto the first base point. For example,
             // base (5,7) and matched (2,3) give (3,4).
@@ -79,8 +79,8 @@ namespace TelsaDex.BLL.RelationshipAlgorithm
             // Finds the angle from the base direction (P1→P2) to the shifted matched direction.
             // Negating the sine reverses that angle, so the rotation turns the matched direction
             // onto the base direction.
-            float sinAngle = -(float)WarpAffineTransform.SinAngle(srcPnt2, dstBgn, srcEnd);
-            float cosAngle = (float)WarpAffineTransform.CosAngle(srcPnt2, dstBgn, srcEnd);
+            float sinAngle = -(float)WarpAffineTransform.SinAngle(basePnt2, dstBgn, srcEnd);
+            float cosAngle = (float)WarpAffineTransform.CosAngle(basePnt2, dstBgn, srcEnd);
             // Rotates the first matched point about the origin. The new offset then carries that
             // rotated point back onto the first base point, so rotation and shift together fix
             // that pair.
