@@ -114,13 +114,13 @@ namespace TelsaDex.BLL.RelationshipAlgorithm {
 
             // SingleOrDefault throws if two points share an id, so each landmark id must appear at
             // most once in the point list.
-            ICephPoint v = points.SingleOrDefault(r => r.PointMeta.Id == pointId);
+            ICephPoint point = points.SingleOrDefault(r => r.PointMeta.Id == pointId);
             ICephPoint linePoint1 = points.SingleOrDefault(r => r.PointMeta.Id == linePoint1Id);
             ICephPoint linePoint2 = points.SingleOrDefault(r => r.PointMeta.Id == linePoint2Id);
 
-            if (v == null || linePoint1 == null || linePoint2 == null) return false;
+            if (point == null || linePoint1 == null || linePoint2 == null) return false;
 
-            value = PointToLineDistance(v.Location.ToPointF(), linePoint1.Location.ToPointF(), linePoint2.Location.ToPointF());
+            value = PointToLineDistance(point.Location.ToPointF(), linePoint1.Location.ToPointF(), linePoint2.Location.ToPointF());
             // The sign from the cross product depends on which side of the line the point lies, so
             // it is dropped here. Callers therefore cannot tell a protrusive point from a
             // retrusive one.
@@ -410,23 +410,23 @@ namespace TelsaDex.BLL.RelationshipAlgorithm {
 
             // A null project yields an empty map rather than an exception.
             if (project == null) return rtn;
-            Dictionary<string, double> tmp = new Dictionary<string, double>();
+            Dictionary<string, double> values = new Dictionary<string, double>();
             // Every registered calculator runs no matter which relationships the prototype asks
             // for. Failed calculations are simply left out of the temporary results. Composite
             // indices recompute their parts rather than reuse these results.
             foreach (var calculator in calculators) {
-                double iv;
-                if (calculator.Value(project.Points, out iv)) {
-                    tmp.Add(calculator.Key, iv);
+                double value;
+                if (calculator.Value(project.Points, out value)) {
+                    values.Add(calculator.Key, value);
                 }
             }
 
             foreach (var r in project.Prototype.Relationships) {
-                if (tmp.Keys.Contains(r.Id)) {
+                if (values.Keys.Contains(r.Id)) {
                     // The value is rounded to one decimal before the scale conversion and again
                     // after it. A length is therefore rounded twice, first in image units and then
                     // in real units.
-                    double v = Math.Round(tmp[r.Id], 1);
+                    double v = Math.Round(values[r.Id], 1);
 
                     IQuantity qv;
                     // Distance relationships are treated as lengths and divided by the image scale. All
