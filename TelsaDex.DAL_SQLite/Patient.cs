@@ -14,7 +14,7 @@ namespace TelsaDex.DAL_SQLite
     /// </summary>
     public class Patient : IPatient, IPatientSummary
     {
-        #region IPatient トレ
+        #region IPatient members
 
         /// <summary>
         /// Model-facing view of CephSolutions, built once and kept in step with the database

@@ -8,7 +8,7 @@ namespace TelsaDex.DAL_SQLite
 {
     public class Physical2DPoint : IPhysical2DPoint
     {
-        #region IPhysical2DPoint トレ
+        #region IPhysical2DPoint members
 
         /// <summary>
         /// X is whichever of the two quantities has the smaller Id, so the Ids decide which

@@ -17,7 +17,7 @@ namespace TelsaDex.DAL_SQLite
         private ObservableCollection<IAssistPoint> assistPoints;
         private ObservableCollection<ICephPoint> cephPoints;
 
-        #region IProfile トレ
+        #region IProfile members
 
         /// <summary>
         /// Built once from AssistPoints; later adds and removes go through to the database

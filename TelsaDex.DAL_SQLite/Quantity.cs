@@ -6,7 +6,7 @@ namespace TelsaDex.DAL_SQLite
 {
     public class Quantity : IQuantity
     {
-        #region IQuantity トレ
+        #region IQuantity members
 
         /// <summary>
         /// Setting the Id also sets the Ids of the value and the unit, so all three share one key;
