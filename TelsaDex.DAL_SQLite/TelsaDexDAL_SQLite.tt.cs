@@ -486,16 +486,16 @@ namespace TelsaDex.DAL_SQLite
                     {
                         if (arg.Action == NotifyCollectionChangedAction.Add)
                         {
-                            foreach (var point in arg.NewItems)
+                            foreach (var profile in arg.NewItems)
                             {
-                                this.Profiles.Add(point as Profile);
+                                this.Profiles.Add(profile as Profile);
                             }
                         }
                         else if (arg.Action == NotifyCollectionChangedAction.Remove)
                         {
-                            foreach (var point in arg.OldItems)
+                            foreach (var profile in arg.OldItems)
                             {
-                                this.Profiles.Remove(point as Profile);
+                                this.Profiles.Remove(profile as Profile);
                             }
                         }
                     };
@@ -565,16 +565,16 @@ namespace TelsaDex.DAL_SQLite
                     {
                         if (arg.Action == NotifyCollectionChangedAction.Add)
                         {
-                            foreach (var point in arg.NewItems)
+                            foreach (var relationship in arg.NewItems)
                             {
-                                this.RelationshipMetas.Add(point as RelationshipMeta);
+                                this.RelationshipMetas.Add(relationship as RelationshipMeta);
                             }
                         }
                         else if (arg.Action == NotifyCollectionChangedAction.Remove)
                         {
-                            foreach (var point in arg.OldItems)
+                            foreach (var relationship in arg.OldItems)
                             {
-                                this.RelationshipMetas.Remove(point as RelationshipMeta);
+                                this.RelationshipMetas.Remove(relationship as RelationshipMeta);
                             }
                         }
                     };
@@ -676,16 +676,16 @@ namespace TelsaDex.DAL_SQLite
                     {
                         if (arg.Action == NotifyCollectionChangedAction.Add)
                         {
-                            foreach (var point in arg.NewItems)
+                            foreach (var project in arg.NewItems)
                             {
-                                this.CephProjects.Add(point as CephProject);
+                                this.CephProjects.Add(project as CephProject);
                             }
                         }
                         else if (arg.Action == NotifyCollectionChangedAction.Remove)
                         {
-                            foreach (var point in arg.OldItems)
+                            foreach (var project in arg.OldItems)
                             {
-                                this.CephProjects.Remove(point as CephProject);
+                                this.CephProjects.Remove(project as CephProject);
                             }
                         }
                     };
@@ -844,7 +844,7 @@ namespace TelsaDex.DAL_SQLite
             {
                 // A new quantity with a fresh id is built on every read, so callers get a separate
                 // object each time, and changing it does not change the stored ruler.
-                IQuantity imageArchor = QuantityFactory.NewQuantityWithUnitptPermm(Guid.NewGuid().To32DigitsString());
+                IQuantity scale = QuantityFactory.NewQuantityWithUnitptPermm(Guid.NewGuid().To32DigitsString());
                 // The scale is vertical pixels per millimetre: only the Y distance between the two
                 // ruler points is used, and the X coordinates are ignored. For example, BeginPoint
                 // (120, 200), EndPoint (130, 700) and LengthByMillimetre 50 give |700 - 200| / 50
@@ -852,8 +852,8 @@ namespace TelsaDex.DAL_SQLite
                 // stored as the begin point. The * 1.0 makes this a double division, so 500 / 30
                 // keeps its fraction (16.67) instead of truncating to 16. A LengthByMillimetre of
                 // 0 does not throw here; it yields Infinity, or NaN when both Y values are equal.
-                imageArchor.Value.X = Math.Abs((this.EndPointY - this.BeginPointY) * 1.0 / this.LengthByMillimetre);
-                return imageArchor;
+                scale.Value.X = Math.Abs((this.EndPointY - this.BeginPointY) * 1.0 / this.LengthByMillimetre);
+                return scale;
             }
         }
     }
