@@ -41,7 +41,7 @@ namespace TelsaDex.DAL_SQLite
                             case NotifyCollectionChangedAction.Reset:
                                 break;
                             case NotifyCollectionChangedAction.Remove:
-                                foreach (var cs in arg.OldItems) { AssistPoints.Remove(cs as AssistPoint); }
+                                foreach (var point in arg.OldItems) { AssistPoints.Remove(point as AssistPoint); }
                                 break;
                         }
                     };
@@ -89,7 +89,7 @@ namespace TelsaDex.DAL_SQLite
                             case NotifyCollectionChangedAction.Reset:
                                 break;
                             case NotifyCollectionChangedAction.Remove:
-                                foreach (var cs in arg.OldItems) { CephPoints.Remove(cs as CephPoint); }
+                                foreach (var point in arg.OldItems) { CephPoints.Remove(point as CephPoint); }
                                 break;
                         }
                     };

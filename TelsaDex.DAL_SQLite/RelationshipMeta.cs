@@ -36,7 +36,7 @@ namespace TelsaDex.DAL_SQLite
                                 PointMetas.Clear();
                                 break;
                             case NotifyCollectionChangedAction.Remove:
-                                foreach (var cs in arg.OldItems) { PointMetas.Remove(cs as PointMeta); }
+                                foreach (var point in arg.OldItems) { PointMetas.Remove(point as PointMeta); }
                                 break;
                         }
                     };
@@ -80,7 +80,7 @@ namespace TelsaDex.DAL_SQLite
                                 CephPrototypes.Clear();
                                 break;
                             case NotifyCollectionChangedAction.Remove:
-                                foreach (var cs in arg.OldItems) { CephPrototypes.Remove(cs as CephPrototype); }
+                                foreach (var prototype in arg.OldItems) { CephPrototypes.Remove(prototype as CephPrototype); }
                                 break;
                         }
                     };
