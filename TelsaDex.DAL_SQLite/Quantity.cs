@@ -83,8 +83,8 @@ namespace TelsaDex.DAL_SQLite
         /// </summary>
         public IQuantity Minus(IQuantity rv)
         {
-            List<double> i = this.Unit.Dimensions.ToList<double>();
-            int findIndex = i.IndexOf(i.Find(r => r != 0));
+            List<double> dimensions = this.Unit.Dimensions.ToList();
+            int findIndex = dimensions.IndexOf(dimensions.Find(r => r != 0));
 
             var conv = this.Unit.ConversionFactors[findIndex] / rv.Unit.ConversionFactors[findIndex];
             IQuantity result = this.Clone();
@@ -100,8 +100,8 @@ namespace TelsaDex.DAL_SQLite
         /// </summary>
         public IQuantity Add(IQuantity rv)
         {
-            List<double> i = this.Unit.Dimensions.ToList<double>();
-            int findIndex = i.IndexOf(i.Find(r => r != 0));
+            List<double> dimensions = this.Unit.Dimensions.ToList();
+            int findIndex = dimensions.IndexOf(dimensions.Find(r => r != 0));
 
             var conv = this.Unit.ConversionFactors[findIndex] / rv.Unit.ConversionFactors[findIndex];
             IQuantity result = this.Clone();
@@ -115,13 +115,11 @@ namespace TelsaDex.DAL_SQLite
         /// <returns>複製体</returns>
         public IQuantity Clone()
         {
-            var q = new Quantity()
+            return new Quantity()
             {
                 UReal = this.UReal.Clone(),
                 UnitNvg = this.UnitNvg.Clone(),
             };
-            
-            return q;
         }
 
         /// <summary>
