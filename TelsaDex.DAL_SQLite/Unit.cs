@@ -222,12 +222,12 @@ namespace TelsaDex.DAL_SQLite
 
                 // The prefix must match a key exactly. Factor 0.001 with Dimensions[0]=1 gives
                 // "mm"; factor 1 with Dimensions {1,0,-2,...} gives "m/s²".
-                string symbol2 = conversionSymbols[prefix] + positive;
+                string result = conversionSymbols[prefix] + positive;
                 if (!string.IsNullOrEmpty(negative))
                 {
-                    symbol2 += '/' + negative;
+                    result += '/' + negative;
                 }
-                return symbol2;
+                return result;
             }
         }
 
@@ -302,7 +302,7 @@ namespace TelsaDex.DAL_SQLite
         /// Compatible when both have a slot-8 exponent of exactly 1, or both have any nonzero
         /// slot-1 exponent; other slots are not compared.
         /// </summary>
-        public bool IsCompatibleWit(IUnit u)
+        public bool IsCompatibleWith(IUnit u)
         {
             return (Dimensions[7] == 1 && u.Dimensions[7] == 1) || (Dimensions[0] != 0 && u.Dimensions[0] != 0);
         }
