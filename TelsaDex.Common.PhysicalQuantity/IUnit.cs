@@ -16,7 +16,7 @@ namespace TelsaDex.Common.PhysicalQuantity {
         /// <summary>
         /// Compatibility is checked before combining or converting quantities.
         /// </summary>
-        bool IsCompatibleWit(IUnit u);
+        bool IsCompatibleWith(IUnit u);
 
         IUnit DivideUnit(IUnit u);
 
