@@ -120,7 +120,7 @@ namespace TelsaDex.DAL_SQLite
             ((IObjectContextAdapter)dbContext).ObjectContext.Refresh(System.Data.Entity.Core.Objects.RefreshMode.StoreWins, e);
             var entry = dbContext.Entry(entity);
             if (entry == null) return;
-            foreach (var property in GetNavigationProperies(dbContext, entity.GetType()))
+            foreach (var property in GetNavigationProperties(dbContext, entity.GetType()))
             {
                 // is a collection
                 if (property.ToEndMember.RelationshipMultiplicity >=
@@ -131,9 +131,9 @@ namespace TelsaDex.DAL_SQLite
                     IList<object> values = new List<object>();
                     if (collection.IsLoaded)
                     {
-                        foreach (var e1 in collection.CurrentValue as System.Collections.IEnumerable)
+                        foreach (var item in collection.CurrentValue as System.Collections.IEnumerable)
                         {
-                            values.Add(e1);
+                            values.Add(item);
                         }
                         if (values.Count > 0)
                         {
@@ -158,7 +158,7 @@ namespace TelsaDex.DAL_SQLite
         /// Matches object-space types by CLR name only; GetObjectType maps a proxy type to its
         /// entity type first.
         /// </summary>
-        private static IEnumerable<NavigationProperty> GetNavigationProperies(
+        private static IEnumerable<NavigationProperty> GetNavigationProperties(
             System.Data.Entity.DbContext context,
             System.Type type)
         {
@@ -174,8 +174,7 @@ namespace TelsaDex.DAL_SQLite
                 return Enumerable.Empty<NavigationProperty>();
             }
 
-            var properties = metadata.NavigationProperties;
-            return properties;
+            return metadata.NavigationProperties;
         }
         #endregion
 
