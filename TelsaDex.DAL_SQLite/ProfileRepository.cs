@@ -32,9 +32,9 @@ namespace TelsaDex.DAL_SQLite
                 dimensions.Add(point.Physical2DPoint.Quantities.ElementAtOrDefault(0).UnitNvg.Dimension);
                 dimensions.Add(point.Physical2DPoint.Quantities.ElementAtOrDefault(1).UnitNvg.Dimension);
 
-                var ofsets = new System.Collections.Generic.List<Offset>();
-                ofsets.Add(point.Physical2DPoint.Quantities.ElementAtOrDefault(0).UnitNvg.Offset);
-                ofsets.Add(point.Physical2DPoint.Quantities.ElementAtOrDefault(1).UnitNvg.Offset);
+                var offsets = new System.Collections.Generic.List<Offset>();
+                offsets.Add(point.Physical2DPoint.Quantities.ElementAtOrDefault(0).UnitNvg.Offset);
+                offsets.Add(point.Physical2DPoint.Quantities.ElementAtOrDefault(1).UnitNvg.Offset);
 
                 var units = new System.Collections.Generic.List<Unit>();
                 units.Add(point.Physical2DPoint.Quantities.ElementAtOrDefault(0).UnitNvg);
@@ -52,7 +52,7 @@ namespace TelsaDex.DAL_SQLite
                 // dimension and offset rows and the point are.
                 dbContext.ConversionFactors.RemoveRange(cfs);
                 dbContext.Dimensions.RemoveRange(dimensions);
-                dbContext.Offsets.RemoveRange(ofsets);
+                dbContext.Offsets.RemoveRange(offsets);
                 dbContext.Physical2DPoint.Remove(p2d);
             }
             // Removed after the loop, since removing inside it would change the collection being
