@@ -19,7 +19,7 @@ namespace TelsaDex.DAL_SQLite
             get { return Quantities.OrderBy(r => r.Id).First(); }
             // The first quantity ever assigned is remembered as the X value; later assignments add
             // to Quantities but never replace it.
-            set { if (value != null) { if (oriX == null) oriX = value; Quantities.Add(value as Quantity); ModifyQutityIdValue(); } }
+            set { if (value != null) { if (oriX == null) oriX = value; Quantities.Add(value as Quantity); OrderQuantityIds(); } }
         }
 
         TelsaDex.Common.PhysicalQuantity.IQuantity IPhysical2DPoint.Y
@@ -27,7 +27,7 @@ namespace TelsaDex.DAL_SQLite
             // Y is the quantity with the largest Id; with a single quantity, X and Y are the same
             // object.
             get { return Quantities.OrderBy(r => r.Id).Last(); }
-            set { if (value != null) { if (oriY == null) oriY = value; Quantities.Add(value as Quantity); ModifyQutityIdValue(); } }
+            set { if (value != null) { if (oriY == null) oriY = value; Quantities.Add(value as Quantity); OrderQuantityIds(); } }
         }
 
 
@@ -44,7 +44,7 @@ namespace TelsaDex.DAL_SQLite
         /// Keeps X ordered before Y by swapping the two Ids when the X Id sorts after the Y Id, for
         /// example X "b" and Y "a" become X "a" and Y "b".
         /// </summary>
-        private void ModifyQutityIdValue()
+        private void OrderQuantityIds()
         {
             // Nothing is swapped until both coordinates have been assigned here.
             if (oriX == null || oriY == null) return;
