@@ -198,7 +198,7 @@ CREATE TABLE ProfileCephPoint (
 );
 
 
--- Landmarks of 004 CephMetaConstant. GroupId and Sequence give the order in which they are placed:
+-- Landmarks of CephMetaConstant. GroupId and Sequence give the order in which they are placed:
 -- cranial base and Frankfort plane, maxilla, incisors, mandible, soft tissue.
 INSERT INTO PointMeta (Id, Text, GroupId, Sequence, Comment) VALUES
     ('2938D04F64704C38B7FC94659CDD5D07', 'S', 1, 1, '蝶鞍点'),
@@ -224,7 +224,7 @@ INSERT INTO PointMeta (Id, Text, GroupId, Sequence, Comment) VALUES
     ('905622DEAA2B4556B39D1687A247E2D2', 'Li', 5, 3, '下唇突点'),
     ('74D5FC9BD1B04AB096423C3B8DDD5CCE', 'Pg’', 5, 4, '软组织颏前点');
 
--- Relationships of 004 CephMetaConstant, in the order of the result table. Operation: 1 Angle
+-- Relationships of CephMetaConstant, in the order of the result table. Operation: 1 Angle
 -- (degrees), 2 Distance (millimetres).
 INSERT INTO RelationshipMeta (Id, Text, Operation, Sequence, Comment) VALUES
     ('8E9AB1CA3E0345008F9971A465590B73', 'SNA', 1, 1, NULL),
@@ -253,7 +253,7 @@ INSERT INTO RelationshipMeta (Id, Text, Operation, Sequence, Comment) VALUES
     ('E0867F4E5CBB48D8A2C58A52AE69B22E', 'APDI', 1, 24, NULL),
     ('FE725C4DC26C4AA9878D01976FC857FE', 'EI', 1, 25, NULL);
 
--- The landmarks each relationship's calculation reads (004 RelationshipCalculator); ODI, APDI
+-- The landmarks each relationship's calculation reads (RelationshipCalculator); ODI, APDI
 -- and EI read the landmarks of their parts.
 INSERT INTO RelationshipMetaPointMeta (RelationshipMetaId, PointMetaId) VALUES
     -- SNA
