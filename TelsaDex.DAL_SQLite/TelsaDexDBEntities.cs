@@ -34,7 +34,7 @@ namespace TelsaDex.DAL_SQLite
         public virtual DbSet<Offset> Offsets { get; set; }
         public virtual DbSet<Patient> Patients { get; set; }
         /// <summary>
-        /// Singular set name; code elsewhere in this file uses it as Physical2DPoint.
+        /// Singular set name; the repositories use it as Physical2DPoint.
         /// </summary>
         public virtual DbSet<Physical2DPoint> Physical2DPoint { get; set; }
         public virtual DbSet<PointMeta> PointMetas { get; set; }
