@@ -8,8 +8,7 @@ namespace TelsaDex.Common.PhysicalQuantity {
     /// </summary>
     public static class QuantityFactory {
         public static IQuantity NewQuantityWithUnitPoint(string id) {
-            var container = TelsaDexApp.GetMainContainer();
-            IQuantity quantity = container.Resolve<IQuantity>();
+            IQuantity quantity = TelsaDexApp.GetMainContainer().Resolve<IQuantity>();
             quantity.Id = id;
             // The unit is reset after resolving, so any unit the container preset is replaced.
             quantity.Unit.ResetToPoint();
@@ -17,16 +16,14 @@ namespace TelsaDex.Common.PhysicalQuantity {
         }
 
         public static IQuantity NewQuantityWithUnitptPermm(string id) {
-            var container = TelsaDexApp.GetMainContainer();
-            IQuantity quantity = container.Resolve<IQuantity>();
+            IQuantity quantity = TelsaDexApp.GetMainContainer().Resolve<IQuantity>();
             quantity.Id = id;
             quantity.Unit.ResetToptPermm();
             return quantity;
         }
 
         public static IQuantity NewQuantityWithUnitAngle(string id) {
-            var container = TelsaDexApp.GetMainContainer();
-            IQuantity quantity = container.Resolve<IQuantity>();
+            IQuantity quantity = TelsaDexApp.GetMainContainer().Resolve<IQuantity>();
             quantity.Id = id;
             quantity.Unit.ResetToAngle();
             return quantity;
