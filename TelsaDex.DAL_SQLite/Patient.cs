@@ -74,9 +74,9 @@ namespace TelsaDex.DAL_SQLite
         {
             get
             {
-                var o = new List<ICephSolutionSummary>();
-                foreach (CephSolution s in Solutions) { o.Add(new CephSolution { Id = s.Id, Name = s.Name }); }
-                return o;
+                var summaries = new List<ICephSolutionSummary>();
+                foreach (CephSolution s in Solutions) { summaries.Add(new CephSolution { Id = s.Id, Name = s.Name }); }
+                return summaries;
             }
         }
 
