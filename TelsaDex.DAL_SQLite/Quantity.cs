@@ -68,12 +68,12 @@ namespace TelsaDex.DAL_SQLite
 
         public string ToStringWithoutUnitAndU_WithSymbol()
         {
-            var signal = string.Empty;
+            var sign = string.Empty;
             // A plus sign is added only for positive values; zero has no sign, and negatives keep
             // their own minus.
-            if (Value.X > 0) signal = "+";
+            if (Value.X > 0) sign = "+";
 
-            return string.Format("{0}{1}", signal, Value.X.ToString());
+            return string.Format("{0}{1}", sign, Value.X.ToString());
         }
 
         /// <summary>
