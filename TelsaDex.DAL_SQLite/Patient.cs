@@ -82,7 +82,7 @@ namespace TelsaDex.DAL_SQLite
 
         private ObservableCollection<ICephSolution> solutions;
 
-        TelphoneType IPatient.TelType { get => (TelphoneType)TelType; set => TelType = value; }
+        TelphoneType IPatient.TelType { get => TelType; set => TelType = value; }
 
         Sex IPatient.Sex { get => this.Sex.GetValueOrDefault(); set => this.Sex = value; }
 
