@@ -42,7 +42,7 @@ namespace TelsaDex.DAL_SQLite
         /// </summary>
         public virtual BaseType FindById(string id)
         {
-            return dbSet.Find(id) as BaseType;
+            return dbSet.Find(id);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace TelsaDex.DAL_SQLite
 
         public virtual BaseType FirstOrDefault()
         {
-            return dbSet.FirstOrDefault() as BaseType;
+            return dbSet.FirstOrDefault();
         }
 
         /// <summary>
