@@ -50,8 +50,8 @@ namespace TelsaDex.BLL
         {
             if (!string.IsNullOrEmpty(length))
             {
-                int RulerLength;
-                if (int.TryParse(length, out RulerLength) && RulerLength > 0 && RulerLength < 100)
+                int rulerLength;
+                if (int.TryParse(length, out rulerLength) && rulerLength > 0 && rulerLength < 100)
                 {
                     return new Tuple<bool, string>(true, string.Empty);
                 }
