@@ -90,7 +90,7 @@ namespace TelsaDex.BLL
             (printFusionPresenter as PrintCephPresenter).View.ShowDialog(this.mainView);
         }
 
-        public CephImageCompareContex(IContext context, String firstProjectId, String secondProejctId, TelsaDex.ViewInterface.IView mainView)
+        public CephImageCompareContex(IContext context, String firstProjectId, String secondProjectId, TelsaDex.ViewInterface.IView mainView)
         {
             if (context == null)
             {
@@ -101,7 +101,7 @@ namespace TelsaDex.BLL
             this.mainView = mainView;
 
             fstProject = this.Context.GetProjectById(firstProjectId);
-            sndProject = this.Context.GetProjectById(secondProejctId);
+            sndProject = this.Context.GetProjectById(secondProjectId);
 
             fstImg = new Bitmap(fstProject.Image.Image);
             sndImg = new Bitmap(sndProject.Image.Image);

@@ -69,7 +69,7 @@ namespace TelsaDex.BLL
             get
             {
                 // Recomputed on every read from the two ids and the stage; nothing is cached here.
-                return this.Context.GetCompareResult(this.firstProjectId, this.sencondProejctId, this.DentitionStage);
+                return this.Context.GetCompareResult(this.firstProjectId, this.secondProjectId, this.DentitionStage);
             }
         }
 
@@ -80,7 +80,7 @@ namespace TelsaDex.BLL
             set;
         }
 
-        private string sencondProejctId;
+        private string secondProjectId;
         /// <summary>
         /// 第二个项目Id
         /// </summary>
@@ -88,13 +88,13 @@ namespace TelsaDex.BLL
         {
             get
             {
-                return this.sencondProejctId;
+                return this.secondProjectId;
             }
             set
             {
-                if (this.sencondProejctId != value)
+                if (this.secondProjectId != value)
                 {
-                    this.sencondProejctId = value;
+                    this.secondProjectId = value;
 
                     // Invoked without a null check, so a handler must be attached before the
                     // second project changes; the same holds in SelectFirstProject.
@@ -111,7 +111,7 @@ namespace TelsaDex.BLL
             {
                 // Printing and image comparison need the same thing: a patient found for the first
                 // project and a chosen second project.
-                return this.Patient != null && !string.IsNullOrEmpty(this.sencondProejctId);
+                return this.Patient != null && !string.IsNullOrEmpty(this.secondProjectId);
             }
         }
 
@@ -119,7 +119,7 @@ namespace TelsaDex.BLL
         {
             get
             {
-                return this.Patient != null && !string.IsNullOrEmpty(this.sencondProejctId);
+                return this.Patient != null && !string.IsNullOrEmpty(this.secondProjectId);
             }
         }
 
@@ -146,7 +146,7 @@ namespace TelsaDex.BLL
         /// Only context is checked; the ids may be empty, which ViewShown and PrintEnabled treat as
         /// not chosen yet.
         /// </summary>
-        public CephResultCompareContext(IContext context, string firstProjectId, string sencondProejctId, DentitionStage dentitionStage,TelsaDex.ViewInterface.IView mainView)
+        public CephResultCompareContext(IContext context, string firstProjectId, string secondProjectId, DentitionStage dentitionStage,TelsaDex.ViewInterface.IView mainView)
         {
             if (context == null)
             {
@@ -154,7 +154,7 @@ namespace TelsaDex.BLL
             }
             this.Context = context;
             this.firstProjectId = firstProjectId;
-            this.sencondProejctId = sencondProejctId;
+            this.secondProjectId = secondProjectId;
             this.dentitionStage = dentitionStage;
             this.mainView = mainView;
         }
@@ -201,7 +201,7 @@ namespace TelsaDex.BLL
             // Picking a new first project clears the second one, because the old second may no
             // longer be a valid later project of the same prototype.
             this.firstProjectId = projectinfo.Item2;
-            this.sencondProejctId = string.Empty;
+            this.secondProjectId = string.Empty;
             this.Reset?.Invoke(this, EventArgs.Empty);
             this.UpdateControlState.Invoke(this, EventArgs.Empty);
             //从新出比对结果
@@ -229,9 +229,9 @@ namespace TelsaDex.BLL
             var overries = new Microsoft.Practices.Unity.ParameterOverrides();
             overries.Add("context", this.Context);
             overries.Add("firstProjectId", this.firstProjectId);
-            // The override key is spelled secondProejctId and must match the constructor parameter
+            // The override key must match the constructor parameter
             // name of the resolved image-compare context, or Unity cannot apply it.
-            overries.Add("secondProejctId", this.sencondProejctId);
+            overries.Add("secondProjectId", this.secondProjectId);
             overries.Add("dentitionStage", this.dentitionStage);
             overries.Add("mainView", this.mainView);
 
@@ -262,7 +262,7 @@ namespace TelsaDex.BLL
                 .FirstOrDefault(r => r.PointMeta.Text == "N");
 
             //得到第二个项目
-            var secondProject = this.Context.GetProjectById(this.sencondProejctId);
+            var secondProject = this.Context.GetProjectById(this.secondProjectId);
             //检查二维比对的点是否存在
             var secondProjectS = secondProject.Points
                 .FirstOrDefault(r => r.PointMeta.Text == "S");

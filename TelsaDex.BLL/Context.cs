@@ -386,7 +386,7 @@ namespace TelsaDex.BLL
                 // The parameter names must match the constructor parameter names of the resolved
                 // compare context exactly, including their spelling, or Unity cannot apply the
                 // overrides.
-                parameter.Add("sencondProejctId", string.Empty);
+                parameter.Add("secondProjectId", string.Empty);
                 parameter.Add("dentitionStage", unitOfWork.EnviromentRepository.FirstOrDefault().DefaultDentitionStage);
             }
             else
@@ -414,7 +414,7 @@ namespace TelsaDex.BLL
                     second = this.curProject.Id;
                 }
                 parameter.Add("firstProjectId", first);
-                parameter.Add("sencondProejctId", second);
+                parameter.Add("secondProjectId", second);
                 parameter.Add("dentitionStage", this.curProject.Stage);
             }
             parameter.Add("mainView", MainView);

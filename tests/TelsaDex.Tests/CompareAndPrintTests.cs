@@ -206,7 +206,7 @@ namespace TelsaDex.Tests
             window.NewProject();
             window.SaveToNewPatient("他人");
             var overlay = Ui.Get(() => MainWindow.Container.Resolve<ICephImageCompareContext>(new ParameterOverride("context", window.Context),
-                new ParameterOverride("firstProjectId", ids[0]), new ParameterOverride("secondProejctId", ids[1]), new ParameterOverride("mainView", window.Form)));
+                new ParameterOverride("firstProjectId", ids[0]), new ParameterOverride("secondProjectId", ids[1]), new ParameterOverride("mainView", window.Form)));
             Assert.Equal(patient, ((IFusionPrintContext)overlay).PatientInfo.Name);
         }
 
