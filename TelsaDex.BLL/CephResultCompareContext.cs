@@ -173,7 +173,7 @@ namespace TelsaDex.BLL
               this,
               new Microsoft.Practices.Unity.ContainerControlledLifetimeManager());
 
-            var presenter = (TelsaDex.View.Presenter.PrintComparePresenter)App.TelsaDexApp.GetMainContainer()
+            var presenter = App.TelsaDexApp.GetMainContainer()
                 .Resolve<TelsaDex.View.Presenter.PrintComparePresenter>();
 
             presenter.View.ShowDialog(this.mainView);
@@ -226,20 +226,20 @@ namespace TelsaDex.BLL
         /// </summary>
         public void ImageFusion()
         {
-            var overries = new Microsoft.Practices.Unity.ParameterOverrides();
-            overries.Add("context", this.Context);
-            overries.Add("firstProjectId", this.firstProjectId);
+            var overrides = new Microsoft.Practices.Unity.ParameterOverrides();
+            overrides.Add("context", this.Context);
+            overrides.Add("firstProjectId", this.firstProjectId);
             // The override key must match the constructor parameter
             // name of the resolved image-compare context, or Unity cannot apply it.
-            overries.Add("secondProjectId", this.secondProjectId);
-            overries.Add("dentitionStage", this.dentitionStage);
-            overries.Add("mainView", this.mainView);
+            overrides.Add("secondProjectId", this.secondProjectId);
+            overrides.Add("dentitionStage", this.dentitionStage);
+            overrides.Add("mainView", this.mainView);
 
             // The overrides are built before the landmark check, but nothing is resolved or shown
             // unless both projects carry S and N.
             if (!this.PermitImageCompare()) return;
 
-            var model = App.TelsaDexApp.GetMainContainer().Resolve<ICephImageCompareContext>(overries);
+            var model = App.TelsaDexApp.GetMainContainer().Resolve<ICephImageCompareContext>(overrides);
 
             var presenter = App.TelsaDexApp.GetMainContainer().Resolve<TelsaDex.View.Presenter.ImageFusionPresenter>(
                 new Microsoft.Practices.Unity.ParameterOverride("model", model));
@@ -277,7 +277,7 @@ namespace TelsaDex.BLL
             }
 
             //只要有一个没有 就返回no
-            var tex = new MessageEventArgs()
+            var messageArgs = new MessageEventArgs()
             {
                 Buttons = MessageButtons.OK,
                 Caption = TelsaDex.App.TelsaDexApp.ApplicationName,
@@ -285,7 +285,7 @@ namespace TelsaDex.BLL
                 Icon = MessageIcon.Warning,
                 Text = "没有标识S,N关键点，无法进行图像比较。",
             };
-            this.ShowFusionMessage?.Invoke(this, tex);
+            this.ShowFusionMessage?.Invoke(this, messageArgs);
 
             return false;
         }
