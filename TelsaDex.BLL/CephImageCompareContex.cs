@@ -87,7 +87,7 @@ namespace TelsaDex.BLL
                 );
 
             PrintFusionPresenter printFusionPresenter = TelsaDexApp.GetMainContainer().Resolve<PrintFusionPresenter>();
-            (printFusionPresenter as PrintCephPresenter).View.ShowDialog(this.mainView);
+            printFusionPresenter.View.ShowDialog(this.mainView);
         }
 
         public CephImageCompareContex(IContext context, String firstProjectId, String secondProjectId, TelsaDex.ViewInterface.IView mainView)
@@ -137,18 +137,18 @@ namespace TelsaDex.BLL
 
             // Both S and N must exist in each point list; FirstOrDefault returns null when one is
             // missing and the member access then throws.
-            int fstWhether = 
+            int fstDirection = 
                 fstCephPnts.FirstOrDefault(r => r.Text == "S").Location.X
                 - fstCephPnts.FirstOrDefault(r => r.Text == "N").Location.X;
 
-            int sndWhether =
+            int sndDirection =
                 sndCephPnts.FirstOrDefault(r => r.Text == "S").Location.X
                    - sndCephPnts.FirstOrDefault(r => r.Text == "N").Location.X;
 
             // The S-to-N horizontal direction differs in sign between the two images, so one faces
             // the other way; the second image and its points are mirrored so both profiles face
             // the same side before alignment.
-            if (fstWhether * sndWhether < 0) 
+            if (fstDirection * sndDirection < 0) 
             {
                 InverseImageAndCephPoint();
             }
@@ -593,14 +593,14 @@ namespace TelsaDex.BLL
             CephPointInfo fstSPoint = fstCephPnts.FirstOrDefault(r => r.Text == "S");
             CephPointInfo fstNPoint = fstCephPnts.FirstOrDefault(r => r.Text == "N");
 
-            this.basePnts.Add(new PointF((Int32)fstSPoint.Location.X, fstSPoint.Location.Y));
-            this.basePnts.Add(new PointF((Int32)fstNPoint.Location.X, fstNPoint.Location.Y));
+            this.basePnts.Add(new PointF(fstSPoint.Location.X, fstSPoint.Location.Y));
+            this.basePnts.Add(new PointF(fstNPoint.Location.X, fstNPoint.Location.Y));
 
             CephPointInfo sndSPoint = sndCephPnts.FirstOrDefault(r => r.Text == "S");
             CephPointInfo sndNPoint = sndCephPnts.FirstOrDefault(r => r.Text == "N");
 
-            this.beMatchedPnts.Add(new PointF((Int32)sndSPoint.Location.X, sndSPoint.Location.Y));
-            this.beMatchedPnts.Add(new PointF((Int32)sndNPoint.Location.X, sndNPoint.Location.Y));
+            this.beMatchedPnts.Add(new PointF(sndSPoint.Location.X, sndSPoint.Location.Y));
+            this.beMatchedPnts.Add(new PointF(sndNPoint.Location.X, sndNPoint.Location.Y));
         }
 
         /// <summary>
@@ -613,8 +613,8 @@ namespace TelsaDex.BLL
             // the flipped image.
             this.sndImg = this.sndImg.HorizontalFlip();
 
-            this.beMatchedPnts[0] = new PointF((float)(this.sndImg.Width - 1 - this.beMatchedPnts[0].X), this.beMatchedPnts[0].Y);
-            this.beMatchedPnts[1] = new PointF((float)(this.sndImg.Width - 1 - this.beMatchedPnts[1].X), this.beMatchedPnts[1].Y);
+            this.beMatchedPnts[0] = new PointF(this.sndImg.Width - 1 - this.beMatchedPnts[0].X, this.beMatchedPnts[0].Y);
+            this.beMatchedPnts[1] = new PointF(this.sndImg.Width - 1 - this.beMatchedPnts[1].X, this.beMatchedPnts[1].Y);
 
             // The second panel keeps the points as placed (sndCephPntsForProject, neither scaled nor
             // flipped), matching sndImgForProject, while sndCephPnts gets the mirrored ones used
