@@ -730,14 +730,14 @@ namespace TelsaDex.BLL
         /// <returns></returns>
         public IPatient CreatePatient()
         {
-            IPatient curPatient = TelsaDexApp.GetMainContainer().Resolve<IPatient>();
-            curPatient.Id = Guid.NewGuid().To32DigitsString();
-            curPatient.Sex = Sex.Male;
-            curPatient.TelType = TelphoneType.Self;
-            if (EditPatientinfo(curPatient))
+            IPatient patient = TelsaDexApp.GetMainContainer().Resolve<IPatient>();
+            patient.Id = Guid.NewGuid().To32DigitsString();
+            patient.Sex = Sex.Male;
+            patient.TelType = TelphoneType.Self;
+            if (EditPatientinfo(patient))
             {
-                curPatient.Name = curPatient.Name.Trim();
-                return curPatient;
+                patient.Name = patient.Name.Trim();
+                return patient;
             }
             return null;
         }
@@ -932,8 +932,8 @@ namespace TelsaDex.BLL
         /// <param name="prototypeName"></param>
         public void ChangePrototype(string prototypeName)
         {
-            ICephPrototype tmp = unitOfWork.CephPrototypeRepository.FindAll().Where(r => r.Name == prototypeName).FirstOrDefault();
-            if (tmp == null)
+            ICephPrototype prototype = unitOfWork.CephPrototypeRepository.FindAll().Where(r => r.Name == prototypeName).FirstOrDefault();
+            if (prototype == null)
             {
                 // An unknown prototype name is treated as a data error rather than silently
                 // ignored.
@@ -943,7 +943,7 @@ namespace TelsaDex.BLL
             // Reference comparison works here because both objects come from the same repository.
             // On cancel, PrototypeChanged is still raised so the view can put its selection back
             // to the unchanged prototype.
-            if (curPrototype != tmp)
+            if (curPrototype != prototype)
             {
                 if (!(TipAndClearAll()))
                 {
@@ -951,10 +951,10 @@ namespace TelsaDex.BLL
                     return;
                 }
             }
-            curPrototype = tmp;
+            curPrototype = prototype;
             if (curProject != null)
             {
-                curProject.Prototype = tmp;
+                curProject.Prototype = prototype;
             }
 
             PrototypeChanged?.Invoke(this, EventArgs.Empty);
