@@ -542,17 +542,17 @@ namespace TelsaDex.BLL
             return bitmap;
         }
         //获取较小的放大倍数
-        private double ZoomRate(int l, int w, int length, int width)
+        private double ZoomRate(int expectedHeight, int expectedWidth, int height, int width)
         {
-            // Equivalent to (length / width) >= (l / w): the image is relatively taller than the
-            // target, so height limits the scale.
-            if ((double)length / width / l * w >= 1d)
+            // Equivalent to (height / width) >= (expectedHeight / expectedWidth): the image is
+            // relatively taller than the target, so height limits the scale.
+            if ((double)height / width / expectedHeight * expectedWidth >= 1d)
             {
-                return (double)l / length;
+                return (double)expectedHeight / height;
             }
             else
             {
-                return (double)w / width;
+                return (double)expectedWidth / width;
             }
         }
         private void ConstructCephPointInfo()
@@ -894,12 +894,12 @@ namespace TelsaDex.BLL
                 DrawPoint(g, sndPntLoc, color, true, true);
 
                 Point fstLnBgn = new Point(sndPntLoc.X - 20, (Int32)(sndPntLoc.Y + textSize.Height * 1.5));
-                Point sndLnBnd = new Point(fstLnBgn.X, (Int32)(fstLnBgn.Y + textSize.Height * 1.5));
+                Point sndLnBgn = new Point(fstLnBgn.X, (Int32)(fstLnBgn.Y + textSize.Height * 1.5));
                 using (Pen pen = new Pen(color, LINE_WIDTH))
                 {
                     g.DrawLine(pen, fstLnBgn, new Point(fstLnBgn.X + distance, fstLnBgn.Y));
                     pen.DashStyle = DashStyle.Dash;
-                    g.DrawLine(pen, sndLnBnd, new Point(sndLnBnd.X + distance, sndLnBnd.Y));
+                    g.DrawLine(pen, sndLnBgn, new Point(sndLnBgn.X + distance, sndLnBgn.Y));
                 }
 
 
@@ -917,7 +917,7 @@ namespace TelsaDex.BLL
                     Rectangle rect3 = new Rectangle(fstLnTextLoc.X, fstLnTextLoc.Y, size.Width, size.Height);
                     g.DrawString(fstLn, font, brush, rect3.Location);
 
-                    Point sndLnTextLoc = new Point(sndLnBnd.X + distance + 2, sndLnBnd.Y - 5);
+                    Point sndLnTextLoc = new Point(sndLnBgn.X + distance + 2, sndLnBgn.Y - 5);
                     Rectangle rect4 = new Rectangle(sndLnTextLoc.X, sndLnTextLoc.Y, size.Width, size.Height);
                     g.DrawString(sndLn, font, brush, rect4.Location);
                 }
