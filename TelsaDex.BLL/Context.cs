@@ -1784,8 +1784,7 @@ namespace TelsaDex.BLL
                     break;
             }
 
-            string format = "{0}-{1}";
-            return string.Format(format, DateTime.Now.Date.ToString("yyyyMMdd"), tail);
+            return string.Format("{0}-{1}", DateTime.Now.Date.ToString("yyyyMMdd"), tail);
         }
 
 

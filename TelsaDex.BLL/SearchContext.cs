@@ -46,8 +46,7 @@ namespace TelsaDex.BLL
 
         public Tuple<bool, string> IsValidKeyword(string patientName, string telNumber)
         {
-            Tuple<bool, string> result = new Tuple<bool, string>(true, string.Empty);
-            return result;
+            return new Tuple<bool, string>(true, string.Empty);
         }
 
         /// <summary>
