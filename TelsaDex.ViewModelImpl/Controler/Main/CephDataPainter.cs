@@ -58,17 +58,17 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
         /// between the two mapped points, whichever of them is higher.
         /// </summary>
         private static void DrawRuler(Graphics graphic, int lengthByMillimetre, Point beginPoint, Point endPoint, Func<Point, Point> mapper) {
-            using (Pen BrushForRuler = new Pen(Color.LightBlue, RULER_WIDTH)) {
-                using (Pen BrushForKhedu = new Pen(Color.LightBlue, 1)) {
+            using (Pen rulerPen = new Pen(Color.LightBlue, RULER_WIDTH)) {
+                using (Pen tickPen = new Pen(Color.LightBlue, 1)) {
                     Point pTop = mapper(beginPoint);
                     Point pBottom = mapper(endPoint);
 
-                    int y_fact = pBottom.X;
+                    int rulerX = pBottom.X;
                     int rul_start = System.Math.Min(pTop.Y, pBottom.Y);
                     int rul_end = System.Math.Max(pTop.Y, pBottom.Y);
 
                     //Ruler
-                    graphic.DrawLine(BrushForRuler, new Point(y_fact, rul_start), new Point(y_fact, rul_end));
+                    graphic.DrawLine(rulerPen, new Point(rulerX, rul_start), new Point(rulerX, rul_end));
 
                     //Khedu
                     var del_y = 5;
@@ -76,12 +76,12 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
                     // ruler gets 20 ticks, and ticks 0, 5, 10 and 15 are long. The ticks start
                     // just right of the thick line.
                     for (int y = rul_start, i = 0; y < rul_end; y += del_y, i++) {
-                        int x = y_fact + RULER_WIDTH - 1;
+                        int x = rulerX + RULER_WIDTH - 1;
                         var off = 3;
                         if (i % 5 == 0) {
                             off = 6;
                         }
-                        graphic.DrawLine(BrushForKhedu, new Point(x, y), new Point(x + off, y));
+                        graphic.DrawLine(tickPen, new Point(x, y), new Point(x + off, y));
                     }
 
                     string text = (lengthByMillimetre).ToString() + " mm";
@@ -90,7 +90,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
                         using (var font = new Font(TEXT_FONT_NAME, TEXT_FONT_SIZE)) {
                             // The label is placed right of the ticks at the vertical midpoint of
                             // the ruler.
-                            graphic.DrawString(text, font, sb, new Point(y_fact + RULER_WIDTH + 3, (rul_end - rul_start) / 2 + rul_start));
+                            graphic.DrawString(text, font, sb, new Point(rulerX + RULER_WIDTH + 3, (rul_end - rul_start) / 2 + rul_start));
                         }
                     }
                 }
