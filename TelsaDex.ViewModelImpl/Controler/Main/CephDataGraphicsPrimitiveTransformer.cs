@@ -51,16 +51,16 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
             foreach (var line in lines) {
                 // SingleOrDefault throws if two points share the same meta id, so each meta id
                 // must appear at most once.
-                var tmpLine1 = cephPoints.SingleOrDefault(r => r.PointMeta.Id == line.Item1);
-                var tmpLine2 = cephPoints.SingleOrDefault(r => r.PointMeta.Id == line.Item2);
+                var endPoint1 = cephPoints.SingleOrDefault(r => r.PointMeta.Id == line.Item1);
+                var endPoint2 = cephPoints.SingleOrDefault(r => r.PointMeta.Id == line.Item2);
                 // A segment is skipped, not half-drawn, while either endpoint has not been placed
                 // yet.
-                if (tmpLine1 == null || tmpLine2 == null) {
+                if (endPoint1 == null || endPoint2 == null) {
                     continue;
                 }
 
-                Point oriPoint1 = new Point((int)tmpLine1.Location.X.Value.X, (int)tmpLine1.Location.Y.Value.X);
-                Point oriPoint2 = new Point((int)tmpLine2.Location.X.Value.X, (int)tmpLine2.Location.Y.Value.X);
+                Point oriPoint1 = new Point((int)endPoint1.Location.X.Value.X, (int)endPoint1.Location.Y.Value.X);
+                Point oriPoint2 = new Point((int)endPoint2.Location.X.Value.X, (int)endPoint2.Location.Y.Value.X);
 
                 var tmpPrimitive = new PrimitiveLineSegment();
                 tmpPrimitive.Point1 = mapper(oriPoint1);
