@@ -54,15 +54,15 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                     return;
                 }
 
-                string pointName = nextPoint.Id;
+                string pointMetaId = nextPoint.Id;
                 CephMouseEventArgs eventArgs = transitionEvent.Arguments[0] as CephMouseEventArgs;
                 // The click arrives in canvas coordinates and is converted to image coordinates
                 // before it is stored, so zoom and scroll do not affect the saved position.
-                Point canvasPoint = CephImageFactory.GetFactoryInstance(this.DisplayAttribute, this.Context.CurProject).CanvasToReal(eventArgs.Location);
+                Point realPoint = CephImageFactory.GetFactoryInstance(this.DisplayAttribute, this.Context.CurProject).CanvasToReal(eventArgs.Location);
                 var operationInstance = new CommandAddPoint(
                     this.Context,
-                    canvasPoint,
-                    pointName,
+                    realPoint,
+                    pointMetaId,
                     this.DisplayAttribute.IsDisplayOutline,
                     this.DisplayAttribute.IsHorizontalFlip);
                 // Executed before it is recorded, so undo history only holds commands that have

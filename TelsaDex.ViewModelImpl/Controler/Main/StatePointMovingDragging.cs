@@ -22,10 +22,10 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             if (transitionEvent.Id == (int)CephEvents.MouseMove)
             {
                 ViewModel.CephMouseEventArgs eventArgs = transitionEvent.Arguments[0] as ViewModel.CephMouseEventArgs;
-                Point canvasPoint = CephImageFactory.GetFactoryInstance(this.DisplayAttribute, Context.CurProject).CanvasToReal(eventArgs.Location);
+                Point realPoint = CephImageFactory.GetFactoryInstance(this.DisplayAttribute, Context.CurProject).CanvasToReal(eventArgs.Location);
                 // The point follows the mouse live on every move; the undo command is recorded
                 // only when dragging ends, in the selected state.
-                this.Context.MoveCephPoint(this.DisplayAttribute.CurSelectedPoint.Id, canvasPoint);
+                this.Context.MoveCephPoint(this.DisplayAttribute.CurSelectedPoint.Id, realPoint);
             }
         }
 

@@ -22,10 +22,10 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             if (transitionEvent.Id == (int)CephEvents.MouseMove)
             {
                 ViewModel.CephMouseEventArgs eventArgs = transitionEvent.Arguments[0] as ViewModel.CephMouseEventArgs;
-                Point canvasPoint = CephImageFactory.GetFactoryInstance(this.DisplayAttribute, Context.CurProject).CanvasToReal(eventArgs.Location);
+                Point realPoint = CephImageFactory.GetFactoryInstance(this.DisplayAttribute, Context.CurProject).CanvasToReal(eventArgs.Location);
                 // The outline point follows the mouse on every move; the undo command is recorded
                 // in the selected state.
-                this.Context.MoveAssistPoint(this.DisplayAttribute.CurSelectedProfilePoint.Id, canvasPoint);
+                this.Context.MoveAssistPoint(this.DisplayAttribute.CurSelectedProfilePoint.Id, realPoint);
             }
         }
 
