@@ -75,32 +75,32 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
     /// </summary>
     class CommandMoveProfilePoint : ICommand {
         IContext context;
-        string profilePointMetaId;
+        string profilePointId;
         Point locationBeforeDrag;
         Point lastLocation;
         public bool IsSupportUnExecute { get; } = true;
 
-        public CommandMoveProfilePoint(IContext context, string cephPointMetaId, Point locationBeforeDrag, Point lastLocation) {
+        public CommandMoveProfilePoint(IContext context, string profilePointId, Point locationBeforeDrag, Point lastLocation) {
             if (context == null) {
                 throw new ArgumentNullException(nameof(context));
             }
-            if (string.IsNullOrEmpty(cephPointMetaId)) {
+            if (string.IsNullOrEmpty(profilePointId)) {
                 throw new ArgumentNullException("cephPointId");
             }
             this.context = context;
-            this.profilePointMetaId = cephPointMetaId;
+            this.profilePointId = profilePointId;
             this.locationBeforeDrag = locationBeforeDrag;
             this.lastLocation = lastLocation;
         }
 
         public void Execute() {
-            var point = FindAssistPoint(profilePointMetaId);
+            var point = FindAssistPoint(profilePointId);
             point.Location.X.Value.X = lastLocation.X;
             point.Location.Y.Value.X = lastLocation.Y;
         }
 
         public void UnExecute() {
-            var point = FindAssistPoint(profilePointMetaId);
+            var point = FindAssistPoint(profilePointId);
             point.Location.X.Value.X = locationBeforeDrag.X;
             point.Location.Y.Value.X = locationBeforeDrag.Y;
         }
