@@ -49,7 +49,6 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
         /// and pan offset.
         /// </summary>
         public Point RealToCanvas(Point realValue) {
-            Point oriLocation = new Point(0, 0);
             double scale = BaseScale * displayAttribute.CurScale;
             if (displayAttribute.IsHorizontalFlip) {
                 realValue.X = cephProject.Image.Image.Width - 1 - realValue.X;
@@ -248,19 +247,19 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
                 preCanvasSize = displayAttribute.CanvasSize;
                 preOffset = offset;
                 preIsHorizontalFlip = displayAttribute.IsHorizontalFlip;
-                using (Image image = cephProject.Image.Image.AdjustContrast(displayAttribute.CurConstrast)) {
-                    using (Image image2 = image.AdjustBrightness(displayAttribute.CurBrightness)) {
+                using (Image contrastImage = cephProject.Image.Image.AdjustContrast(displayAttribute.CurConstrast)) {
+                    using (Image brightImage = contrastImage.AdjustBrightness(displayAttribute.CurBrightness)) {
                         var scale = BaseScale * displayAttribute.CurScale;
                         // Maps the visible source area back to unscaled pixels so that only that
                         // crop is scaled, not the whole X-ray.
                         Rectangle resizedCopyTo = new Rectangle((int)(area.Item1.Left / scale), (int)(area.Item1.Top / scale),
                             (int)(area.Item1.Width / scale), (int)(area.Item1.Height / scale));
-                        using (Image image3 = new Bitmap(resizedCopyTo.Width, resizedCopyTo.Height)) {
-                            image2.CopyRegionTo(resizedCopyTo, image3, new Rectangle(0, 0, resizedCopyTo.Width, resizedCopyTo.Height));
+                        using (Image cropImage = new Bitmap(resizedCopyTo.Width, resizedCopyTo.Height)) {
+                            brightImage.CopyRegionTo(resizedCopyTo, cropImage, new Rectangle(0, 0, resizedCopyTo.Width, resizedCopyTo.Height));
                             //按照既定倍数缩放
                             cacheImage = new Bitmap(displayAttribute.CanvasSize.Width, displayAttribute.CanvasSize.Height);
-                            using (var cropImage = image3.Scale(scale)) {
-                                cropImage.CopyRegionTo(new Rectangle(0, 0, cropImage.Width, cropImage.Height), cacheImage, area.Item2);
+                            using (var scaledCropImage = cropImage.Scale(scale)) {
+                                scaledCropImage.CopyRegionTo(new Rectangle(0, 0, scaledCropImage.Width, scaledCropImage.Height), cacheImage, area.Item2);
                                 // The crop is taken unflipped and the finished canvas is mirrored,
                                 // which is why CurImageOriginOffset negates X under flip.
                                 if (displayAttribute.IsHorizontalFlip) {
@@ -283,7 +282,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
             string curSelectedPointId = displayAttribute.CurSelectedPoint == null ? displayAttribute.CurSelectedProfilePoint == null ? string.Empty : displayAttribute.CurSelectedProfilePoint.Id : displayAttribute.CurSelectedPoint.Id;
             // The profile direction also depends on which side of the landmarks the ruler lies,
             // not only on the flip setting.
-            var act_flag = IsProfileFlip(displayAttribute.IsHorizontalFlip) ? -1 : 1;
+            var direction = IsProfileFlip(displayAttribute.IsHorizontalFlip) ? -1 : 1;
             var paintedImage = CephDataPainter.PaintToImage(
                 cephProject,
                 CurImage,
@@ -293,7 +292,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
                 paintRuler: true,
                 paintOutline: displayAttribute.IsDisplayOutline,
                 paintOutlinePoint: displayAttribute.IsDisplayOutlinePoint,
-                fact: act_flag);
+                fact: direction);
 
             //isDisplayCephPoint 这个参数隐含着编辑和显示
             this.CurImage = paintedImage;
@@ -309,18 +308,18 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
             if (cephProject.Mapper == null) {
                 return false;
             }
-            ICephPoint e = null;
+            ICephPoint firstPoint = null;
             foreach (var cephPoint in cephProject.Points) {
-                e = cephPoint;
+                firstPoint = cephPoint;
                 break;
             }
-            if (e == null) {
+            if (firstPoint == null) {
                 return false;
             }
 
             //默认解左 的方向
             var spec_flag = true;
-            if (cephProject.Mapper.BeginPoint.X < e.Location.X.Value.X) {
+            if (cephProject.Mapper.BeginPoint.X < firstPoint.Location.X.Value.X) {
                 spec_flag = false;
             }
             if (isFlip) {
@@ -368,7 +367,6 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
             #endregion
 
 
-            var act_flag = false;
             // Under flip, the left and right mouse zones swap, because the image is mirrored on
             // screen.
             if ((left && crossBorderCategory.HasFlag(CrossBorderCategory.Left) && !displayAttribute.IsHorizontalFlip) || (right && crossBorderCategory.HasFlag(CrossBorderCategory.Left) && displayAttribute.IsHorizontalFlip)) {
