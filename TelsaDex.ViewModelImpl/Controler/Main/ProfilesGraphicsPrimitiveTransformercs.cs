@@ -15,14 +15,14 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
         /// <summary>
         /// 把 Model 中的 Profile 轉換成前端需要的資料格式
         /// </summary>
-        /// <param name="profile">TelsaDex.Model.IProfile</param> 
+        /// <param name="profiles">TelsaDex.Model.IProfile</param> 
         /// <param name="mapper">用來調整座標位置到畫面上特定位置的 function</param>  
         /// <param name="ratio">放大比例</param>  
         /// <param name="selectedCephPointId">被選擇中的點的 id</param>  
         /// <param name="fact">方向, diretion factor, -1:left, 1:right</param> 
         /// <returns type="IEnumerable<ICephDataGraphicsPrimitive>">回傳轉換後的 Profile, 可以再轉 List</returns>
         public static IEnumerable<ICephDataGraphicsPrimitive> ToGraphicsPrimitive(
-            IEnumerable<IProfile> profile,
+            IEnumerable<IProfile> profiles,
             Func<Point, Point> mapper,
             double ratio,
             string selectedCephPointId = null,
@@ -31,7 +31,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             // Each profile adds its outline first and then its point markers, so the markers are
             // drawn over the outline.
             var resultCephDataGraPrimitives = new List<ICephDataGraphicsPrimitive>();
-            foreach (var p in profile)
+            foreach (var p in profiles)
             {
                 List<ICephDataGraphicsPrimitive> alist = new List<ICephDataGraphicsPrimitive>();
                 // Positions here are still in image coordinates. The mapper is applied below,
@@ -41,20 +41,20 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                 List<PointF> profilePointList = new List<PointF>();
                 foreach (var item in normalPointList)
                 {
-                    PrimitiveAssistPoint a = new PrimitiveAssistPoint();
-                    a.Text = item.Item3;
+                    PrimitiveAssistPoint marker = new PrimitiveAssistPoint();
+                    marker.Text = item.Item3;
                     // Truncation, not rounding: (12.9, 7.2) becomes (12, 7) before it is mapped to
                     // the screen.
                     Point mpoint = new Point((int)(item.Item1.X), (int)(item.Item1.Y));
-                    a.Location = mapper(mpoint);
+                    marker.Location = mapper(mpoint);
                     // Only the assist point whose Id equals selectedCephPointId is flagged.
                     // Landmark entries carry false, so they are never highlighted.
                     if (item.Item2)
-                        a.Selected = true;
+                        marker.Selected = true;
                     // The outline is built from the mapped positions, so it lines up with the
                     // markers.
-                    profilePointList.Add(new PointF(a.Location.X, a.Location.Y));
-                    alist.Add(a);
+                    profilePointList.Add(new PointF(marker.Location.X, marker.Location.Y));
+                    alist.Add(marker);
                 }
 
                 // For an incisor profile, the tooth shape built from UI/UIA replaces the outline
@@ -279,13 +279,13 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                 }
                 var temploc = CountLocation(x, y, ratio, new PointF((float)item.Location.Value.X, (float)item.Location.Value.Y));
 
-                Boolean k = false;
+                Boolean selected = false;
                 if (selectedCephPointId == item.Id)
                 {
-                    k = true;
+                    selected = true;
                 }
                 var tempStr = item.Sequence.ToString();
-                var f = new Tuple<PointF, Boolean, string>(temploc, k, tempStr);
+                var f = new Tuple<PointF, Boolean, string>(temploc, selected, tempStr);
                 normalPointList.Add(f);
                 // Ar follows helper 0, Go’ and T2 follow helper 2, and Me follows helper 5. If no
                 // helper has one of these numbers, that landmark is left out of the outline.
@@ -334,13 +334,13 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                 }
                 var temploc = CountLocation(x, y, ratio, new PointF((float)item.Location.Value.X, (float)item.Location.Value.Y));
 
-                Boolean k = false;
+                Boolean selected = false;
                 if (selectedCephPointId == item.Id)
                 {
-                    k = true;
+                    selected = true;
                 }
                 var tempStr = item.Sequence.ToString();
-                var f = new Tuple<PointF, Boolean, string>(temploc, k, tempStr);
+                var f = new Tuple<PointF, Boolean, string>(temploc, selected, tempStr);
                 normalPointList.Add(f);
                 if (item.Sequence == 0)
                 {
@@ -384,13 +384,13 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                     y = A.Location.Value.Y;
                 }
                 var temploc = CountLocation(x, y, ratio, new PointF((float)item.Location.Value.X, (float)item.Location.Value.Y));
-                Boolean k = false;
+                Boolean selected = false;
                 if (selectedCephPointId == item.Id)
                 {
-                    k = true;
+                    selected = true;
                 }
                 var tempStr = item.Sequence.ToString();
-                var f = new Tuple<PointF, Boolean, string>(temploc, k, tempStr);
+                var f = new Tuple<PointF, Boolean, string>(temploc, selected, tempStr);
                 normalPointList.Add(f);
                 if (item.Sequence == 4)
                 {
@@ -445,22 +445,22 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
         private static List<Tuple<PointF, Boolean, string>> MakeOrPointList(IProfile pf, double ratio, string selectedCephPointId = null)
         {
             var normalPointList = new List<Tuple<PointF, Boolean, string>>();
-            var N = pf.CephPoints.First();
+            var Or = pf.CephPoints.First();
             var alist = pf.AssistPoints.OrderBy(e => e.Sequence);
             foreach (var item in alist)
             { 
-                var temploc = CountLocation(N.Location.Value.X, N.Location.Value.Y, ratio, new PointF((float)item.Location.Value.X, (float)item.Location.Value.Y));
-                Boolean k = false;
+                var temploc = CountLocation(Or.Location.Value.X, Or.Location.Value.Y, ratio, new PointF((float)item.Location.Value.X, (float)item.Location.Value.Y));
+                Boolean selected = false;
                 if (selectedCephPointId == item.Id)
                 {
-                    k = true;
+                    selected = true;
                 }
                 var tempStr = item.Sequence.ToString();
-                var f = new Tuple<PointF, Boolean, string>(temploc, k, tempStr);
+                var f = new Tuple<PointF, Boolean, string>(temploc, selected, tempStr);
                 normalPointList.Add(f);
                 if (item.Sequence == 2)
                 {
-                    normalPointList.Add(new Tuple<PointF, Boolean, string>(new PointF((float)N.Location.Value.X, (float)N.Location.Value.Y), false, "-1"));
+                    normalPointList.Add(new Tuple<PointF, Boolean, string>(new PointF((float)Or.Location.Value.X, (float)Or.Location.Value.Y), false, "-1"));
                 }
             }
             return normalPointList;
@@ -474,13 +474,13 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             foreach (var item in alist)
             {
                 var temploc = CountLocation(N.Location.Value.X, N.Location.Value.Y, ratio, new PointF((float)item.Location.Value.X, (float)item.Location.Value.Y));
-                Boolean k = false;
+                Boolean selected = false;
                 if (selectedCephPointId == item.Id)
                 {
-                    k = true;
+                    selected = true;
                 }
                 var tempStr = item.Sequence.ToString();
-                var f = new Tuple<PointF, Boolean, string>(temploc, k, tempStr);
+                var f = new Tuple<PointF, Boolean, string>(temploc, selected, tempStr);
                 normalPointList.Add(f);
                 if (item.Sequence == 1)
                 {
@@ -503,13 +503,13 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             foreach (var item in alist)
             {
                 var temploc = CountLocation(S.Location.Value.X, S.Location.Value.Y, ratio, new PointF((float)item.Location.Value.X, (float)item.Location.Value.Y));
-                bool k = false;
+                bool selected = false;
                 if (selectedCephPointId == item.Id)
                 {
-                    k = true;
+                    selected = true;
                 }
                 var tempStr = item.Sequence.ToString();
-                var f = new Tuple<PointF, Boolean, string>(temploc, k, tempStr);
+                var f = new Tuple<PointF, Boolean, string>(temploc, selected, tempStr);
                 normalPointList.Add(f);
             }
             return normalPointList;
@@ -524,13 +524,13 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             foreach (var item in alist)
             {
                 var temploc = CountLocation(p.Location.Value.X, p.Location.Value.Y, ratio, new PointF((float)item.Location.Value.X, (float)item.Location.Value.Y));
-                Boolean k = false;
+                Boolean selected = false;
                 if (selectedCephPointId == item.Id)
                 {
-                    k = true;
+                    selected = true;
                 }
                 var tempStr = item.Sequence.ToString();
-                var f = new Tuple<PointF, Boolean, string>(temploc, k, tempStr);
+                var f = new Tuple<PointF, Boolean, string>(temploc, selected, tempStr);
                 normalPointList.Add(f);
             }
             normalPointList.Add(new Tuple<PointF, Boolean, string>(new PointF((float)p.Location.Value.X, (float)p.Location.Value.Y), false, "-1"));
