@@ -248,7 +248,6 @@ namespace TelsaDex.ViewModelImpl.Controler
             using (Font font3 = new Font("SimSun", 10, FontStyle.Bold))
             using (Brush black = new SolidBrush(Color.Black))
             using (Brush lightGray = new SolidBrush(Color.LightGray))
-            using (Brush red = new SolidBrush(Color.LightGray))
             using (Pen pen = new Pen(Color.Black, 1))
             using (StringFormat stringFormat = new StringFormat())
                 if (Result != null)

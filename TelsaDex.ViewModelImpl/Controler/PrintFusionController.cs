@@ -13,7 +13,7 @@ namespace TelsaDex.ViewModelImpl.Controler
     public class PrintFusionController : PrintCephController
     {
 
-        private Image ResultImage;
+        private Image resultImage;
 
         /// <summary>
         /// Model is never set here, so Initialize must not be called.
@@ -26,7 +26,7 @@ namespace TelsaDex.ViewModelImpl.Controler
             }
             this.Clinic = model.ClnicInfo;
             this.Patient = model.PatientInfo;
-            this.ResultImage = model.PrintImage;
+            this.resultImage = model.PrintImage;
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace TelsaDex.ViewModelImpl.Controler
         {
             // Drawn at its own size with no scaling, so an image larger than the page area is
             // clipped.
-            g.DrawImage(ResultImage, new PointF(70, 80));
+            g.DrawImage(resultImage, new PointF(70, 80));
         }
 
         protected override void DrawTable()
