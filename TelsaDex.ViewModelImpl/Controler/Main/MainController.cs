@@ -445,7 +445,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
         {
             // The copy of the displayed image is written with JPEG encoding whatever name or
             // extension is chosen.
-            Image images = new Bitmap(CephImage);
+            Image image = new Bitmap(CephImage);
             using (SaveFileDialog dlg = new SaveFileDialog())
             {
                 dlg.Filter = "位图文件 (*.bmp)|*.bmp|JPEG (*.jpg;*.jpeg)|*.jpg;*.jpeg|PNG (*.png)|*.PNG|所有图像文件|*.bmp;*.jpg;*.jpeg;*.png|所有文件|*.*";
@@ -463,11 +463,10 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                 }
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {
-                    string filepath = dlg.FileName;
-                    images.Save(filepath, ImageFormat.Jpeg);
+                    image.Save(dlg.FileName, ImageFormat.Jpeg);
                 }
             }
-            images.Dispose();
+            image.Dispose();
 
         }
 
