@@ -805,7 +805,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             //statePointMovingSelected
             stateMachine.In(statePointMovingSelected).ExecuteOnEntry<CephFSMEventBase>(statePointMovingSelected.Entry).ExecuteOnExit<CephFSMEventBase>(statePointMovingSelected.Exit)
                 .On(MainControllerEvents.KeyDown).Goto(statePointMovingSelected).Execute<CephFSMEventBase>(this.ExecuteOnTransitionByDelegate)
-                .On(MainControllerEvents.MouseMove).If<CephFSMEventBase>(r => { return (((object[])r.Arguments)[0] as CephMouseEventArgs).Button == CephMouseButtons.Left; }).Goto(statePointMovingDragging)
+                .On(MainControllerEvents.MouseMove).If<CephFSMEventBase>(r => { return (r.Arguments[0] as CephMouseEventArgs).Button == CephMouseButtons.Left; }).Goto(statePointMovingDragging)
                 .On(MainControllerEvents.LButtonDown).If<CephFSMEventBase>(statePointMovingNormal.IsHoverCephPoint).Goto(statePointMovingSelected).Otherwise().Goto(statePointMovingNormal);
 
 
@@ -813,7 +813,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             //stateProfilePointMovingSelected
             stateMachine.In(stateProfilePointMovingSelected).ExecuteOnEntry<CephFSMEventBase>(stateProfilePointMovingSelected.Entry).ExecuteOnExit<CephFSMEventBase>(stateProfilePointMovingSelected.Exit)
                 .On(MainControllerEvents.KeyDown).Goto(stateProfilePointMovingSelected).Execute<CephFSMEventBase>(this.ExecuteOnTransitionByDelegate)
-                .On(MainControllerEvents.MouseMove).If<CephFSMEventBase>(r => { return (((object[])r.Arguments)[0] as CephMouseEventArgs).Button == CephMouseButtons.Left; }).Goto(stateProfilePointMovingDragging)
+                .On(MainControllerEvents.MouseMove).If<CephFSMEventBase>(r => { return (r.Arguments[0] as CephMouseEventArgs).Button == CephMouseButtons.Left; }).Goto(stateProfilePointMovingDragging)
                 .On(MainControllerEvents.LButtonDown).If<CephFSMEventBase>(statePointMovingNormal.IsHoverProfilePoint).Goto(stateProfilePointMovingSelected).Otherwise().Goto(statePointMovingNormal);
 
             //StateProfilePointMovingDragging

@@ -36,10 +36,10 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                     OnDo(transitionEvent);
                     break;
                 case MainControllerEvents.ImportImage:
-                    ImportImage((string)((object[])transitionEvent.Arguments)[0]);
+                    ImportImage((string)transitionEvent.Arguments[0]);
                     break;
                 case MainControllerEvents.PrototypeChange:
-                    Context.ChangePrototype((string)((object[])transitionEvent.Arguments)[0]);
+                    Context.ChangePrototype((string)transitionEvent.Arguments[0]);
                     break;
             }
         }

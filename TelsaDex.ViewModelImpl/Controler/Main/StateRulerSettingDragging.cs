@@ -28,7 +28,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             base.OnDo(transitionEvent);
             if ((MainControllerEvents)transitionEvent.Id == MainControllerEvents.MouseMove)
             {
-                var e = ((object[])transitionEvent.Arguments)[0] as CephMouseEventArgs;
+                var e = transitionEvent.Arguments[0] as CephMouseEventArgs;
                 var factory = CephImageFactory.GetFactoryInstance(DisplayAttribute, Context.CurProject);
                 // Canvas coordinates are converted to image coordinates so the ruler stays correct
                 // at any zoom or flip.

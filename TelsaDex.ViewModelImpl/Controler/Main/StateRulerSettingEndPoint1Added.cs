@@ -26,7 +26,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
 
             if ((MainControllerEvents)transitionEvent.Id == MainControllerEvents.LButtonDown)
             {
-                var e = ((object[])transitionEvent.Arguments)[0] as CephMouseEventArgs;
+                var e = transitionEvent.Arguments[0] as CephMouseEventArgs;
                 var beginPoint = CephImageFactory.GetFactoryInstance(DisplayAttribute, Context.CurProject)
                                                     .CanvasToReal(e.Location);
                 // Needs an existing ruler entry for the project, which RulerSetting creates in the
