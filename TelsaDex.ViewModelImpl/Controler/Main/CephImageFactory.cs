@@ -318,18 +318,18 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
             }
 
             //默认解左 的方向
-            var spec_flag = true;
+            var rulerOnRight = true;
             if (cephProject.Mapper.BeginPoint.X < firstPoint.Location.X.Value.X) {
-                spec_flag = false;
+                rulerOnRight = false;
             }
             if (isFlip) {
-                if (spec_flag) {
+                if (rulerOnRight) {
                     return true;
                 } else {
                     return false;
                 }
             } else {
-                if (spec_flag) {
+                if (rulerOnRight) {
                     return false;
                 } else {
                     return true;
@@ -375,8 +375,8 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
                     // step below one pixel is raised to 1, so the view keeps moving even at high
                     // zoom.
                     var dis = xScrollDistance >= leftOffset ? leftOffset / curScale : xScrollDistance / curScale;
-                    float abs = (float)((0 < dis && dis < 1) ? 1 : dis);
-                    offset.X += abs;
+                    float step = (float)((0 < dis && dis < 1) ? 1 : dis);
+                    offset.X += step;
                     scroll = true;
                     preScrollTime = DateTime.Now;
                 }
@@ -384,8 +384,8 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
             if ((right && crossBorderCategory.HasFlag(CrossBorderCategory.Right) && !displayAttribute.IsHorizontalFlip) || (left && crossBorderCategory.HasFlag(CrossBorderCategory.Right) && displayAttribute.IsHorizontalFlip)) {
                 if ((DateTime.Now - preScrollTime).TotalMilliseconds > scrollTimeInternal) {
                     var dis = xScrollDistance >= rightOffset ? rightOffset / curScale : xScrollDistance / curScale;
-                    float abs = (float)((0 < dis && dis < 1) ? 1 : dis);
-                    offset.X -= abs;
+                    float step = (float)((0 < dis && dis < 1) ? 1 : dis);
+                    offset.X -= step;
                     scroll = true;
                     preScrollTime = DateTime.Now;
                 }
@@ -393,8 +393,8 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
             if (top && crossBorderCategory.HasFlag(CrossBorderCategory.Top)) {
                 if ((DateTime.Now - preScrollTime).TotalMilliseconds > scrollTimeInternal) {
                     var dis = yScrollDistance >= topOffset ? topOffset / curScale : yScrollDistance / curScale;
-                    float abs = (float)((0 < dis && dis < 1) ? 1 : dis);
-                    offset.Y += abs;
+                    float step = (float)((0 < dis && dis < 1) ? 1 : dis);
+                    offset.Y += step;
                     scroll = true;
                     preScrollTime = DateTime.Now;
                 }
@@ -402,8 +402,8 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
             if (bottom && crossBorderCategory.HasFlag(CrossBorderCategory.Bottom)) {
                 if ((DateTime.Now - preScrollTime).TotalMilliseconds > scrollTimeInternal) {
                     var dis = yScrollDistance >= bottomOffset ? bottomOffset / curScale : yScrollDistance / curScale;
-                    float abs = (float)((0 < dis && dis < 1) ? 1 : dis);
-                    offset.Y -= abs;
+                    float step = (float)((0 < dis && dis < 1) ? 1 : dis);
+                    offset.Y -= step;
                     scroll = true;
                     preScrollTime = DateTime.Now;
                 }
