@@ -75,9 +75,9 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
 
                 // The outline is added even when it is empty, so every profile gives one
                 // PrimitiveProfile.
-                var gpp = new PrimitiveProfile();
-                gpp.Points = profilePointList;
-                resultCephDataGraPrimitives.Add(gpp);
+                var outline = new PrimitiveProfile();
+                outline.Points = profilePointList;
+                resultCephDataGraPrimitives.Add(outline);
                 resultCephDataGraPrimitives.AddRange(alist);
             }
             return resultCephDataGraPrimitives;
