@@ -33,7 +33,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             var resultCephDataGraPrimitives = new List<ICephDataGraphicsPrimitive>();
             foreach (var p in profiles)
             {
-                List<ICephDataGraphicsPrimitive> alist = new List<ICephDataGraphicsPrimitive>();
+                List<ICephDataGraphicsPrimitive> markers = new List<ICephDataGraphicsPrimitive>();
                 // Positions here are still in image coordinates. The mapper is applied below,
                 // after each point is truncated to whole pixels.
                 List<Tuple<PointF, Boolean, string>> normalPointList = CountProfilePointLoction(p, ratio, selectedCephPointId);
@@ -45,8 +45,8 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                     marker.Text = item.Item3;
                     // Truncation, not rounding: (12.9, 7.2) becomes (12, 7) before it is mapped to
                     // the screen.
-                    Point mpoint = new Point((int)(item.Item1.X), (int)(item.Item1.Y));
-                    marker.Location = mapper(mpoint);
+                    Point imagePoint = new Point((int)(item.Item1.X), (int)(item.Item1.Y));
+                    marker.Location = mapper(imagePoint);
                     // Only the assist point whose Id equals selectedCephPointId is flagged.
                     // Landmark entries carry false, so they are never highlighted.
                     if (item.Item2)
@@ -54,11 +54,11 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                     // The outline is built from the mapped positions, so it lines up with the
                     // markers.
                     profilePointList.Add(new PointF(marker.Location.X, marker.Location.Y));
-                    alist.Add(marker);
+                    markers.Add(marker);
                 }
 
                 // For an incisor profile, the tooth shape built from UI/UIA replaces the outline
-                // made from helper points. The helper markers in alist are still added.
+                // made from helper points. The helper markers are still added.
                 if (p.CephPoints.Where(e => e.PointMeta.Text == "UI").Count() != 0 &&
                     p.CephPoints.Where(e => e.PointMeta.Text == "UIA").Count() != 0)
                 {
@@ -78,7 +78,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
                 var outline = new PrimitiveProfile();
                 outline.Points = profilePointList;
                 resultCephDataGraPrimitives.Add(outline);
-                resultCephDataGraPrimitives.AddRange(alist);
+                resultCephDataGraPrimitives.AddRange(markers);
             }
             return resultCephDataGraPrimitives;
         }
