@@ -370,11 +370,11 @@ namespace TelsaDex.ViewModelImpl.Controler
                 // Wraps into at most two lines, 40 apart; the first sits between the rules at 700
                 // and 720 and the second sits below the 720 rule.
                 List<string> strings = MeasureString(g, cephResult, font1, new SizeF(900, 160));
-                int point = 700;
+                int top = 700;
                 int i = 0;
                 foreach (string s in strings)
                 {
-                    g.DrawString(s, font1, black, 110, point + i * 40);
+                    g.DrawString(s, font1, black, 110, top + i * 40);
                     i++;
                 }
                 g.DrawLine(nomalPen, 40, 720, 40 + 1080, 720);
