@@ -1612,7 +1612,7 @@ namespace TelsaDex.BLL
             ICephSolution solution = patient.Solutions.Where(r => r.Projects.Contains(curProject)).FirstOrDefault();
             if (solution == null)
             {
-                solution = TelsaDexApp.GetMainContainer().Resolve<ICephSolution>(); ;
+                solution = TelsaDexApp.GetMainContainer().Resolve<ICephSolution>();
                 solution.CreateDate = DateTime.Now;
                 solution.Id = Guid.NewGuid().To32DigitsString();
                 unitOfWork.SolutionRepository.Insert(solution);

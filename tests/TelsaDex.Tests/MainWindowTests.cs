@@ -294,7 +294,7 @@ namespace TelsaDex.Tests
             window.Menu("轮廓");
             window.Menu("保存");
             Assert.True(Closing(DialogResult.Cancel));
-            Point outlinePoint = Ui.Get(() => Point.Round(window.Context.CurProject.Profiles.SelectMany(r => ViewModelImpl.Controler.Main.ProfilesGraphicsPrimitiveTransformercs
+            Point outlinePoint = Ui.Get(() => Point.Round(window.Context.CurProject.Profiles.SelectMany(r => ViewModelImpl.Controler.Main.ProfilesGraphicsPrimitiveTransformer
                 .CountProfilePointLoction(r, window.Context.CurProject.Mapper.Scale.Value.X / 2.95)).First(r => r.Item3 != "-1").Item1));
             window.Drag(window.ToCanvas(outlinePoint), window.ToCanvas(new Point(outlinePoint.X + 10, outlinePoint.Y)));
             Assert.False(Closing(DialogResult.Cancel));

@@ -24,7 +24,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main {
                         // Without a mapper ratio stays 1. With one, a scale of 5.9 gives ratio 2.0.
                         ratio = project.Mapper.Scale.Value.X / 2.95;// 除去的是当前标尺的最小长度。该长度和比例相关，当前的镜像长度决定当前比例。最小长度：2.95
                     }
-                    var primitives = ProfilesGraphicsPrimitiveTransformercs.ToGraphicsPrimitive(project.Profiles, mapper, ratio, selectedPointId, fact);
+                    var primitives = ProfilesGraphicsPrimitiveTransformer.ToGraphicsPrimitive(project.Profiles, mapper, ratio, selectedPointId, fact);
                     foreach (var primitive in primitives) {
                         // Profile assist points are drawn only when asked for; the other profile
                         // primitives are always drawn.

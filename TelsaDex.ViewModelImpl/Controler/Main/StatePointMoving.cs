@@ -83,7 +83,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
             }
             foreach (var profile in Context.CurProject.Profiles)
             {
-                foreach (var t in ProfilesGraphicsPrimitiveTransformercs.CountProfilePointLoction(profile, scale, null))
+                foreach (var t in ProfilesGraphicsPrimitiveTransformer.CountProfilePointLoction(profile, scale, null))
                 {
                     Rectangle rect = new Rectangle((int)(t.Item1.X - DETECTION_HALF_WIDTH), (int)(t.Item1.Y - DETECTION_HALF_WIDTH), 2 * DETECTION_HALF_WIDTH, 2 * DETECTION_HALF_WIDTH);
                     if (rect.Contains(realLocation))

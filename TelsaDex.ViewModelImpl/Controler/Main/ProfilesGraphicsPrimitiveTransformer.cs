@@ -10,7 +10,7 @@ namespace TelsaDex.ViewModelImpl.Controler.Main
     /// Turns each anatomical profile into one outline shape plus one marker per helper point, in
     /// the order the drawing code receives them.
     /// </summary>
-    internal class ProfilesGraphicsPrimitiveTransformercs
+    internal class ProfilesGraphicsPrimitiveTransformer
     {
         /// <summary>
         /// 把 Model 中的 Profile 轉換成前端需要的資料格式
