@@ -229,8 +229,8 @@ namespace TelsaDex.BLL
             var overrides = new Microsoft.Practices.Unity.ParameterOverrides();
             overrides.Add("context", this.Context);
             overrides.Add("firstProjectId", this.firstProjectId);
-            // The override key must match the constructor parameter
-            // name of the resolved image-compare context, or Unity cannot apply it.
+            // The override key must match the constructor parameter name of the resolved
+            // image-compare context, or Unity cannot apply it.
             overrides.Add("secondProjectId", this.secondProjectId);
             overrides.Add("dentitionStage", this.dentitionStage);
             overrides.Add("mainView", this.mainView);

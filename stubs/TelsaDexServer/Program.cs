@@ -1,8 +1,8 @@
 // TelsaDexServer: a stand-in for the vendor's server that TelsaDex talks to (the WCF service
 // CyreTro.IMKCephService for licences, notices, feedback and payments, and the HTTP upgrade
 // service). The vendor's server is not available; this small replacement was written from the
-// program's callers (TelsaDex.BLL/Authorization/Validator.cs, Context.cs). It refuses every licence, never
-// marks a trade paid, and keeps what it is told in one plain data file beside it.
+// program's callers (TelsaDex.BLL/Authorization/Validator.cs, Context.cs). It refuses every
+// licence, never marks a trade paid, and keeps what it is told in one plain data file beside it.
 //
 //   mono TelsaDexServer.exe [servicePort] [upgradePort] [dataFolder]
 //
