@@ -10,7 +10,9 @@ namespace TelsaDex.Tests
 {
     /// <summary>
     /// One thread with a message loop for every window of the tests (under Xvfb); dialogs that open
-    /// there are answered the way a user answers them.
+    /// there are answered the way a user answers them. The tests run one at a time
+    /// (xunit.runner.json): a Run from another test would land in an open dialog's loop and drop
+    /// the answers armed for it, and the dialog would wait forever.
     /// </summary>
     internal static class Ui
     {
