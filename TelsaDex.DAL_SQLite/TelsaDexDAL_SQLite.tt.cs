@@ -62,9 +62,8 @@ namespace TelsaDex.DAL_SQLite
         public virtual CephProject CephProject { get; set; }
 
         /// <summary>
-        /// Re-encodes the image in its own raw format. Jpeg, Png and Bmp are separate checks. Gif,
-        /// Icon and MemoryBmp form one else-if chain, which ends with any other format (Tiff, say)
-        /// saved as itself.
+        /// Re-encodes the image in its own raw format, checked in one else-if chain that ends with
+        /// any other format (Tiff, say) saved as itself.
         /// </summary>
         private byte[] ImageToByteArray(Image image)
         {
@@ -75,15 +74,15 @@ namespace TelsaDex.DAL_SQLite
                 {
                     image.Save(ms, ImageFormat.Jpeg);
                 }
-                if (format.Equals(ImageFormat.Png))
+                else if (format.Equals(ImageFormat.Png))
                 {
                     image.Save(ms, ImageFormat.Png);
                 }
-                if (format.Equals(ImageFormat.Bmp))
+                else if (format.Equals(ImageFormat.Bmp))
                 {
                     image.Save(ms, ImageFormat.Bmp);
                 }
-                if (format.Equals(ImageFormat.Gif))
+                else if (format.Equals(ImageFormat.Gif))
                 {
                     image.Save(ms, ImageFormat.Gif);
                 }
@@ -95,7 +94,7 @@ namespace TelsaDex.DAL_SQLite
                 {
                     image.Save(ms, ImageFormat.Bmp);
                 }
-                else if (!format.Equals(ImageFormat.Jpeg) && !format.Equals(ImageFormat.Png) && !format.Equals(ImageFormat.Bmp))
+                else
                 {
                     image.Save(ms, format);
                 }
